@@ -166,7 +166,7 @@ namespace CuteThingsDyingViolently
 
         public override void Clone(Level level)
         {
-            CloneType<BossBot>(new BossBot(), level);
+            CloneType(new BossBot(), level);
         }
 
         /// <summary>
@@ -285,7 +285,7 @@ namespace CuteThingsDyingViolently
             }
             #endregion
 
-            if (BossType == BossBotType.Timebomb)
+            if (BossType == BossBotType.Timebombs)
             {
                 UpdateTimebomb(curLevel, gameTime);
             }
@@ -854,7 +854,7 @@ namespace CuteThingsDyingViolently
             DebrisEmitterScrews = CTMain.ParticleManager.CreateFX_BossDebrisScrews(this);
 
             //Fourth Stage 1: Wait for X intervals, then fire a bomb towards the player
-            if (BossType == BossBotType.Timebomb)
+            if (BossType == BossBotType.Timebombs)
             {
                 DelayBeforeVocalThreat = 3;
                 vocThreat = AudioManager.vocBossDestroyPinchSE;
@@ -960,7 +960,7 @@ namespace CuteThingsDyingViolently
         public void Kill()
         {
             //Fourth Stage 1
-            if (BossType == BossBotType.Timebomb)
+            if (BossType == BossBotType.Timebombs)
             {
                 Gravity = 200;
                 Dying = true;
@@ -1068,7 +1068,7 @@ namespace CuteThingsDyingViolently
         private void Attack(Level level)
         {
             //Fourth Stage 1 Attack: Fire 1-3 Bombs at John Player One.
-            if (BossType == BossBotType.Timebomb)
+            if (BossType == BossBotType.Timebombs)
             {
                 AttackTimer = -5;
                 LevelObject TargetCritter = this;
@@ -1196,12 +1196,12 @@ namespace CuteThingsDyingViolently
                 // hits play the pain voice.
                 if (HP <= 0)
                 {
-                    CTMain.Audio.PlayVocalsOnce(AudioManager.vocBossDie);
+                    CTMain.Audio.PlayVocalsOnce(AudioManager.vocBossDie, 0f);
                     Kill();
                 }
                 else
                 {
-                    CTMain.Audio.PlayVocalsOnce(AudioManager.vocBossOw);
+                    CTMain.Audio.PlayVocalsOnce(AudioManager.vocBossOw, 0f);
                 }
             }
         }

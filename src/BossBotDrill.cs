@@ -101,7 +101,7 @@ namespace CuteThingsDyingViolently
                             {
                                 // The Dead check stops a critter from being killed again on every
                                 // frame it overlaps.
-                                critter.Kill(DeathType.Chopped);
+                                critter.Kill(DeathType.Chopped, null);
                             }
                         }
                         else if (item.Type == typeof(LevelBreakableObject))

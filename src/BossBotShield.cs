@@ -91,7 +91,7 @@ namespace CuteThingsDyingViolently
                         if (Vector2.Distance(Position, info.Vertex[j]) <= 128 &&
                             !critter.Dead)
                         {
-                            critter.Kill(DeathType.Zapped);
+                            critter.Kill(DeathType.Zapped, null);
                             break;
                         }
                     }

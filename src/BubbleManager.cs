@@ -77,7 +77,7 @@ namespace CuteThingsDyingViolently
                     foreach (LevelObject l in level.ListAllObjects)
                     {
                         // Check for collision with LevelObjects
-                        if (l.CollisionRules == EnumCollisionRules.BlocksBasic && Bubbles[i].BoundingRectangle.Intersects(l.BoundingRectangle))
+                        if (l.CollisionRules == CollisionRules.Solid && Bubbles[i].BoundingRectangle.Intersects(l.BoundingRectangle))
                         {
                             // Collisions only set a flag; removal happens in the second pass so
                             // the collision scans never see a shortened list.

@@ -10,19 +10,6 @@ using System;
 
 namespace CuteThingsDyingViolently
 {
-    /// <summary>
-    /// A floating "+1" label. Update moves it by MovementAmount per scaled time unit and fades it
-    /// out. Draw gives it an outline in ColorBack.
-    /// </summary>
-    public class PlusOneNotice
-    {
-        public Vector2 Position = Vector2.Zero;
-        public Vector2 MovementAmount = Vector2.Zero;
-        public float Timer = 0f;
-        public float Alpha = 255f;
-        public Color ColorBack = new Color(0, 0, 0, 64);
-        public Color ColorFront = Color.White;
-    }
     public class CTHUD : DrawableGameComponent
     {
         ContentManager Content; // declare a content manager

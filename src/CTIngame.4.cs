@@ -17,6 +17,9 @@ namespace CuteThingsDyingViolently
     /// </summary>
     public partial class CTIngame : DrawableGameComponent
     {
+        // Loop counters shared by Update's loops.
+        int a, b;
+
         #region Updating
         /// <summary>
         /// Per-frame in-level update. Order matters: object updates and effects run first, then
@@ -86,7 +89,7 @@ namespace CuteThingsDyingViolently
             
             // Failure check for standard levels: no critters saved and every Critter is dead. It
             // runs only once, because waitForDeadMessage blocks it until the message is answered.
-            if (LevelCurrent.Ruleset.Tracker_CrittersSaved == 0 && LevelCurrent.RulesetType == RulesetType.Standard &&
+            if (LevelCurrent.Ruleset.Tracker_CrittersSaved == 0 && LevelCurrent.RulesetType == RulesetType.Singleplayer &&
                 !waitForDeadMessage && !EndLevelCheck && !LevelCurrent.SpecialLevel)
             {
                 deadCheck = 0;
@@ -472,7 +475,7 @@ namespace CuteThingsDyingViolently
             OldPadState[1] = CTMain.OldPadState2;
 
             // Used for flick power and direction
-            if (LevelCurrent.RulesetType == RulesetType.Standard)
+            if (LevelCurrent.RulesetType == RulesetType.Singleplayer)
             {
                 // Releasing the ghost-trail button or the trajectory-preview trigger plays a
                 // lower-pitched click. The pitch is restored right away so other sounds are
@@ -501,7 +504,7 @@ namespace CuteThingsDyingViolently
             PhysObject.GhostVisible = false;
 
 
-            if (LevelCurrent.RulesetType == RulesetType.Standard)
+            if (LevelCurrent.RulesetType == RulesetType.Singleplayer)
             {
                 if (CTMain.PadState.Buttons.RightShoulder == ButtonState.Pressed ||
                     CTMain.KeyState.IsKeyDown(Keys.R))
@@ -517,7 +520,7 @@ namespace CuteThingsDyingViolently
             // Trajectory preview, standard rules only. It needs an aim arrow, dots left and a
             // changed aim. GhostLastTargetAngle is set to -999 below, so in practice it reruns
             // every frame.
-            if (LevelCurrent.RulesetType == RulesetType.Standard && fArrowScale[0] > 0.0f &&
+            if (LevelCurrent.RulesetType == RulesetType.Singleplayer && fArrowScale[0] > 0.0f &&
                 GhostDots > 0 && TargetPlayer[0].Rotation != GhostLastTargetAngle)
             {
                 if (CTMain.PadState.Triggers.Right > 0.2f || CTMain.KeyState.IsKeyDown(Keys.Q))
@@ -653,7 +656,7 @@ namespace CuteThingsDyingViolently
                 GhostVisible = false;
 
             // Used for flick power and direction
-            if (LevelCurrent.RulesetType == RulesetType.Standard)
+            if (LevelCurrent.RulesetType == RulesetType.Singleplayer)
             {
                 // Pressing the trail or preview button plays a click at normal pitch, but only
                 // when there is something to show.
@@ -766,7 +769,7 @@ namespace CuteThingsDyingViolently
                         {
                             Elevator e = (Elevator)LevelCurrent.ListAllObjects[c];
                             e.LevelEnding = true;
-                            LevelCurrent.ListAllObjects[a].ScheduleRemoval = true;
+                            LevelCurrent.ListAllObjects[c].ScheduleRemoval = true;
                             LevelCurrent.Ruleset.sp_IconFadeTimer = 10.0f;
                             return;
                         }
@@ -947,8 +950,8 @@ namespace CuteThingsDyingViolently
                                 CTMain.ParticleManager.CreateFX_TargetFlick(p, TargetPlayer[currPlayer]);
                                 CTMain.Audio.PlaySound(SoundType.TargetFlick);
 
-                                if (OnTargetFlick != null)
-                                    OnTargetFlick(p, currPlayer);
+                                if (FlickHandler != null)
+                                    FlickHandler(p, currPlayer);
                             }
                         }
 
@@ -1022,8 +1025,8 @@ namespace CuteThingsDyingViolently
                                 CTMain.ParticleManager.CreateFX_TargetFlick(p, TargetPlayer[0]);
                                 CTMain.Audio.PlaySound(SoundType.TargetFlick);
 
-                                if (OnTargetFlick != null)
-                                    OnTargetFlick(p, currPlayer);
+                                if (FlickHandler != null)
+                                    FlickHandler(p, currPlayer);
                             }
                         }
 

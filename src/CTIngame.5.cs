@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Storage;
 
-using CuteThingsDyingViolently.Managers;
 
 namespace CuteThingsDyingViolently
 {
@@ -295,7 +294,7 @@ namespace CuteThingsDyingViolently
 
             // If we're drawing object lights, draw them now.
             if (texLight_Mask != null && InitOffset == -1 && LevelCurrent.LevelStyle != LevelStyle.Snowy
-                && LevelCurrent.LevelStyle != LevelStyle.Desert && LevelCurrent.LevelStyle != LevelStyle.Autumn && LevelCurrent.LevelStyle != LevelStyle.Data
+                && LevelCurrent.LevelStyle != LevelStyle.Desert && LevelCurrent.LevelStyle != LevelStyle.Autumn && LevelCurrent.LevelStyle != LevelStyle.Forest
                 && LevelCurrent.LevelStyle != LevelStyle.Tropics && LevelCurrent.LevelStyle != LevelStyle.Storm)
             {
                 CTMain.SpriteBatch.Draw(texLight_Mask, vecCenterScreen, null, CTHUD.cWhite, 0, vecCenterScreen, 1, SpriteEffects.None, 1);

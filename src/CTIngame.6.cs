@@ -96,7 +96,7 @@ namespace CuteThingsDyingViolently
                     {
                         CTMain.GameState = GameState.LevelEditor;
                     }
-                    if (LevelCurrent.RulesetType == RulesetType.SinglePlayer && CTMain.GameState == GameState.Ingame && CTMainMenu.menuLastActive == 0)
+                    if (LevelCurrent.RulesetType == RulesetType.Singleplayer && CTMain.GameState == GameState.Ingame && CTMainMenu.menuLastActive == 0)
                     {
                         CTMain.GameState = GameState.MainMenu;
                         if (!Guide.IsTrialMode)
@@ -181,7 +181,7 @@ namespace CuteThingsDyingViolently
                             return;
                         }
                     }
-                    else if (LevelCurrent.RulesetType == RulesetType.SinglePlayer && CTMain.GameState == GameState.Ingame && CTMainMenu.menuLastActive == 1)
+                    else if (LevelCurrent.RulesetType == RulesetType.Singleplayer && CTMain.GameState == GameState.Ingame && CTMainMenu.menuLastActive == 1)
                     {
                         CTMain.GameState = GameState.MainMenu;
                         CTMainMenu.menuSpecialLevels.Active = true;
@@ -249,7 +249,7 @@ namespace CuteThingsDyingViolently
                         CTMain.fTransitionTimer = 0f;
                         CTMain.fTransitionScale = 0f;
                     }
-                    else if (LevelCurrent.RulesetType == RulesetType.SinglePlayer && CTMain.GameState == GameState.Ingame && CTMainMenu.menuLastActive == 2)
+                    else if (LevelCurrent.RulesetType == RulesetType.Singleplayer && CTMain.GameState == GameState.Ingame && CTMainMenu.menuLastActive == 2)
                     {
                         CTMain.GameState = GameState.MainMenu;
                         CTMainMenu.menuCustomLevels.Active = true;

@@ -366,7 +366,7 @@ namespace CuteThingsDyingViolently
             }
 
             else
-                if (LevelCurrent.LevelStyle == LevelStyle.Urban)
+                if (LevelCurrent.LevelStyle == LevelStyle.Forest)
                 {
                     // Only heights 720, 800 and 960 are handled. Any other height keeps the
                     // default origin Y of 360.

@@ -393,10 +393,6 @@ namespace CuteThingsDyingViolently
         
         float YbuttonTimer;
         /// <summary>
-        /// Handlers receive the flick's X and Y amounts and the index of the player who flicked.
-        /// </summary>
-        public delegate void FlickEventHandler(float fX, float fY, int iPlayer);
-        /// <summary>
         /// The event is static, so subscribers stay referenced until they unsubscribe, even after
         /// this scene is gone.
         /// </summary>

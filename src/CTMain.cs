@@ -235,7 +235,11 @@ namespace CuteThingsDyingViolently
         //This lets us specify which game state we want to move to mid-transition
         public static GameState TransitionState;
 
+#if WINDOWS
+        public static bool IsOnPC = true;
+#else
         public static bool IsOnPC = false;
+#endif
 
         //Different variables for transitions. First is the current scale of the transition circle
         public static float fTransitionScale = 0;
@@ -780,7 +784,7 @@ namespace CuteThingsDyingViolently
                         if (GameState == GameState.Ingame || GameState == GameState.Preview)
                         {
                             // A null level or a non-Standard ruleset is shown as local versus.
-                            if (CTIngame.LevelCurrent != null && CTIngame.LevelCurrent.RulesetType == Ruleset.Standard)
+                            if (CTIngame.LevelCurrent != null && CTIngame.LevelCurrent.RulesetType == RulesetType.Singleplayer)
                             {
                                 if (CTIngame.LevelCurrent.SpecialLevel)
                                 {

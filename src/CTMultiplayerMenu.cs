@@ -184,7 +184,7 @@ namespace CuteThingsDyingViolently
                 {
                     // Sign-in events can fire while graphics are still loading. Returning early
                     // keeps fonts and layout from being used before they exist.
-                    if (CTMain.GameState == GameState.LoadingGraphics) { return; } // don't do it while loading
+                    if (CTMain.GameState == GameState.Setup) { return; } // don't do it while loading
                     if (e.Gamer.PlayerIndex == CTMain.IndexP1)
                     {
                         // Gamertag characters missing from the font are replaced before drawing,

@@ -41,7 +41,7 @@ namespace CuteThingsDyingViolently
         /// Center places the text so its measured width is halved about the title-safe center, e.g.
         /// a 200 px wide line with center 640 starts at X 540; Y is always left at zero here.
         /// </summary>
-        public CreditsText(string text, NameSpace.HorizontalPosition pos, SpriteFont font)
+        public CreditsText(string text, HorizontalPosition pos, SpriteFont font)
         {
             this.Text = text;
             this.Font = font;
@@ -49,11 +49,11 @@ namespace CuteThingsDyingViolently
             Position = Vector2.Zero;
             PosMod = 0;
 
-            if (pos == NameSpace.HorizontalPosition.Center)
+            if (pos == HorizontalPosition.Center)
                 Position.X = CTMain.TITLESAFEAREA.Center.X - Font.MeasureString(Text).X / 2;
-            else if (pos == NameSpace.HorizontalPosition.Left)
+            else if (pos == HorizontalPosition.Left)
                 Position.X = LeftIndent;
-            else if (pos == NameSpace.HorizontalPosition.Right)
+            else if (pos == HorizontalPosition.Right)
                 Position.X = RightIndent;
             else Position = Vector2.Zero;
 
@@ -64,7 +64,7 @@ namespace CuteThingsDyingViolently
         /// Same as the three-argument constructor but also stores PosMod; the X placement rules are
         /// identical.
         /// </summary>
-        public CreditsText(string text, NameSpace.HorizontalPosition pos, SpriteFont font, int posMod)
+        public CreditsText(string text, HorizontalPosition pos, SpriteFont font, int posMod)
         {
             this.Text = text;
             this.Font = font;
@@ -72,11 +72,11 @@ namespace CuteThingsDyingViolently
             IsBreak = false;
             Position = Vector2.Zero;
 
-            if (pos == NameSpace.HorizontalPosition.Center)
+            if (pos == HorizontalPosition.Center)
                 Position.X = CTMain.TITLESAFEAREA.Center.X - Font.MeasureString(Text).X / 2;
-            else if (pos == NameSpace.HorizontalPosition.Left)
+            else if (pos == HorizontalPosition.Left)
                 Position.X = LeftIndent;
-            else if (pos == NameSpace.HorizontalPosition.Right)
+            else if (pos == HorizontalPosition.Right)
                 Position.X = RightIndent;
             else Position = Vector2.Zero;
 

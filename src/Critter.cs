@@ -184,7 +184,7 @@ namespace CuteThingsDyingViolently
             {
                 if (o.IsSolidObject)
                 {
-                    if (o.CollisionRules == CollisionRules.Normal ||
+                    if (o.CollisionRules == CollisionRules.Solid ||
                         (o.CollisionRules == CollisionRules.Prison && Captured))
                     {
                         if (GroundBoundingRectangle.Intersects(o.BoundingRectangle))
@@ -555,7 +555,7 @@ namespace CuteThingsDyingViolently
             if (Vocalization != null)
                 Vocalization.Stop();
 
-            if (CTIngame.LevelCurrent != null && CTIngame.LevelCurrent.RulesetType == RulesetType.StoryMode && !CTIngame.LevelCurrent.SpecialLevel)
+            if (CTIngame.LevelCurrent != null && CTIngame.LevelCurrent.RulesetType == RulesetType.Singleplayer && !CTIngame.LevelCurrent.SpecialLevel)
                 CTIngame.TotalDeadCritters++;
 
             CritterDeadCheck = true;

@@ -8,5 +8,6 @@ namespace CuteThingsDyingViolently
         Blood,
         Oil,
         Explosion,
+        Dynamic,
     }
 }

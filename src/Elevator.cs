@@ -103,7 +103,7 @@ namespace CuteThingsDyingViolently
         /// </summary>
         public override void Clone(Level level)
         {
-            if (level.RulesetType != RulesetType.SinglePlayer)
+            if (level.RulesetType != RulesetType.Singleplayer)
             {
                 if (level.MP_Elevator1 < 0)
                 {
@@ -172,7 +172,7 @@ namespace CuteThingsDyingViolently
                 boundDown = new LevelSolidObject();
                 boundLeft = new LevelSolidObject();
                 boundRight = new LevelSolidObject();
-                // Four 16-unit CritterOnly strips frame the elevator, so critters bump off its
+                // Four 16-unit Prison strips frame the elevator, so critters bump off its
                 // sides while other objects pass through.
                 boundUp.BoundingRectangle = new Rectangle(BoundingRectangle.X, BoundingRectangle.Y - 16,
                     this.BoundingRectangle.Width, 16);
@@ -184,7 +184,7 @@ namespace CuteThingsDyingViolently
                     16, this.BoundingRectangle.Height);
 
                 boundUp.CollisionRules = boundDown.CollisionRules = boundLeft.CollisionRules = boundRight.CollisionRules = 
-                    CollisionRules.CritterOnly;
+                    CollisionRules.Prison;
 
                 CTIngame.LevelCurrent.ListAllObjects.Add(boundUp);
                 CTIngame.LevelCurrent.ListAllObjects.Add(boundDown);
@@ -268,7 +268,7 @@ namespace CuteThingsDyingViolently
                 if (Enabled && Vector2.Distance(DoorL.Position, Position) <= 32)
                 {
                     foreach (LevelObject o in level.ListAllObjects)
-                        if (o.Captured == true && level.RulesetType == RulesetType.SinglePlayer)
+                        if (o.Captured == true && level.RulesetType == RulesetType.Singleplayer)
                             o.ScheduleRemoval = true;
 
                     Enabled = false;

@@ -168,7 +168,7 @@ namespace CuteThingsDyingViolently
                                     // Already dead critters are skipped so a corpse isn't killed
                                     // again.
                                     if (c.Dead) break;
-                                    c.Kill(DeathType.Exploded);
+                                    c.Kill(DeathType.Exploded, null);
                                     break;
                                 }
                             }

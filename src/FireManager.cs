@@ -200,7 +200,7 @@ namespace CuteThingsDyingViolently
                                     {
                                         CTIngame.lvlDragObject[1] = null;
                                     }
-                                    critter.Kill(DeathType.Burned);
+                                    critter.Kill(DeathType.Burned, null);
                                     // Burned death uses a 128x128 frame centred on its origin.
                                     critter.AnimationCurrent.animationFrame.Width = 128;
                                     critter.AnimationCurrent.animationFrame.Height = 128;

@@ -3,9 +3,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Nuclex.Input;
-using Nuclex.UserInterface;
-using Nuclex.UserInterface.Controls.Desktop;
 
 namespace CuteThingsDyingViolently
 {

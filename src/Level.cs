@@ -6,20 +6,6 @@ using System.Xml.Serialization;
 
 namespace CuteThingsDyingViolently
 {
-    public enum LevelStyle
-    {
-        Debug,
-        TitleScreen,
-        HillsAndClouds,
-        TheClink,
-        TheMines,
-        GolemCaves,
-        BloodyFactory,
-        TheEnd,
-        LilGuy,
-        Edit
-    }
-
     [XmlInclude(typeof(AmmoCreator)), XmlInclude(typeof(Target)),
         XmlInclude(typeof(Critter)), XmlInclude(typeof(BubbleMaker)),XmlInclude(typeof(Buzzsaw)),
         XmlInclude(typeof(Oildrum)), XmlInclude(typeof(Livewire)), XmlInclude(typeof(Fan)),

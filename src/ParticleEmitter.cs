@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using NameSpace;
 
 namespace CuteThingsDyingViolently
 {
@@ -822,7 +821,7 @@ namespace CuteThingsDyingViolently
                                         CalculateDepth(particle, tempObj, out particle.CollisionDepth);
 
 
-                                        if (tempObj.CollisionRules == CollisionRules.DieOnContact && tempObj.IsSolidObject)
+                                        if (tempObj.CollisionRules == CollisionRules.Solid && tempObj.IsSolidObject)
                                         {
                                             // Resolves along the axis of smaller overlap, pushing
                                             // the particle out only along that axis.

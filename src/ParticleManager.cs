@@ -1326,7 +1326,7 @@ namespace CuteThingsDyingViolently
                 {
                     e.pColor = new Color(104, 068, 047, 255);
                 }
-                else if (CTIngame.LevelCurrent.LevelStyle == LevelStyle.Grassland)
+                else if (CTIngame.LevelCurrent.LevelStyle == LevelStyle.Forest)
                 {
                     e.pColor = new Color(053, 034, 000, 255);
                 }

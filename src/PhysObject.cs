@@ -247,7 +247,7 @@ namespace CuteThingsDyingViolently
                         {
                             tempCritter.Captured = true;
 
-                            if (curLevel.RulesetType == MultiplayerRulesets.Single)
+                            if (curLevel.RulesetType == RulesetType.Singleplayer)
                             {
                                 curLevel.Ruleset.Tracker_CrittersSaved += 1;
                                 curLevel.Ruleset.sp_IconFadeTimer = 2;

@@ -271,7 +271,7 @@ namespace CuteThingsDyingViolently
             PowerupOdds_MPMenuRarity[2] = 4;
             PowerupOdds_MPMenuRarity[3] = 6;
             
-            if (type == RulesetType.SingleplayerStandard)
+            if (type == RulesetType.Singleplayer)
             {
                 numPlayers = 1;
                 eRulesetElevator = new ElevatorEventHandler(sp_ElevatorDone);
@@ -1496,7 +1496,7 @@ namespace CuteThingsDyingViolently
         /// </summary>
         public void Unsubscribe(string str)
         {
-            if (CTIngame.LevelCurrent.RulesetType == RulesetType.SingleplayerStandard)
+            if (CTIngame.LevelCurrent.RulesetType == RulesetType.Singleplayer)
                 Elevator.ElevatorHandler -= eRulesetElevator;
 
             if (str == strNameSaws)

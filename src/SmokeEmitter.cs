@@ -50,9 +50,9 @@ namespace CuteThingsDyingViolently
         public float CalcGlowRotation(Particle p)
         {
             tempRot = 0f;
-            if (GlowRotation == GlowRotation.Normal)
+            if (GlowRotation == GlowRotation.TowardsSource)
                 tempRot = (float)(Math.Atan2((double)(Emitter.ePosition - p.Position).Y, (double)(Emitter.ePosition - p.Position).X));
-            else // GlowRotation.Reversed
+            else // GlowRotation.RotateAwayFromSource
             {
                 test = Emitter.ePosition - p.Position;
                 test.X *= -1;

@@ -19,7 +19,7 @@ namespace CuteThingsDyingViolently
             // SINGLE PLAYER
             if (CTMain.GameState == GameState.Preview ||
                (CTMain.GameState == GameState.Ingame &&
-               CTMainMenu.menuLastActive != MenuType.MPNetGame))
+               CTMainMenu.menuLastActive != (int)MenuState.MenuSPCampaign))
                     return;
 
             // ElapsedGameTime.Milliseconds is only the milliseconds component of the TimeSpan, and
@@ -112,7 +112,7 @@ namespace CuteThingsDyingViolently
                             // it, and the break stops extra decals from counting it twice.
                             foreach (Decal decji in DecalManager.Decals)
                             {
-                                if (decji.DecalType == DecalTypes.BloodySurface &&
+                                if (decji.DecalType == DecalType.Blood &&
                                         decji.BoundingRectangle.Intersects(liji.BoundingRectangle))
                                 {
                                     BloodCheckBlood++;

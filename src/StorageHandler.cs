@@ -316,7 +316,7 @@ namespace CuteThingsDyingViolently
 
             // Read from the game's content files, not the storage device, yet still refuses to run
             // without a connected device.
-            string filename = "Content\\Levels\\illegalchars.sav";
+            string filename = Path.Combine("Content", "Levels", "illegalchars.sav");
             if (!File.Exists(filename))
             {
                 ResolveStorage();
@@ -393,7 +393,7 @@ namespace CuteThingsDyingViolently
                 {
                     // Names compared exactly and case-sensitively; a duplicate name is not added
                     // twice, since saving over it reuses the same file path.
-                    foreach (string levelName in CTLevelEditor.LevelCurrent.RulesetType == RulesetType.SP
+                    foreach (string levelName in CTLevelEditor.LevelCurrent.RulesetType == RulesetType.Singleplayer
                     ? llContainer.SPList : llContainer.MPList)
                     {
                         if (levelName == CTLevelEditor.LevelCurrent.Name)
@@ -409,7 +409,7 @@ namespace CuteThingsDyingViolently
 
                 if (!alreadyExists && CTLevelEditor.LevelCurrent != null)
                 {
-                    if (CTLevelEditor.LevelCurrent.RulesetType == RulesetType.SP)
+                    if (CTLevelEditor.LevelCurrent.RulesetType == RulesetType.Singleplayer)
                     {
                         llContainer.SPList.Add(CTLevelEditor.LevelCurrent.Name);
                     }
@@ -489,7 +489,7 @@ namespace CuteThingsDyingViolently
             {
                 CTHUD.CurrentMessageBox = mboxFileCorrupted;
                 level = new Level((CTLevelEditor.menuSPorMP.CurrentSelection == 0)
-                    ? RulesetType.SP : RulesetType.MP);
+                    ? RulesetType.Singleplayer : RulesetType.Multiplayer);
             }
             finally
             {
@@ -521,7 +521,7 @@ namespace CuteThingsDyingViolently
             List<string> listOfLevels = new List<string>();
 
             // Campaign order comes from a bundled content file, not the storage device.
-            string fullDirectory = Path.Combine("Content\\Levels\\SP\\", "CampaignList.sav");
+            string fullDirectory = Path.Combine("Content", "Levels", "SP", "CampaignList.sav");
             if (!File.Exists(fullDirectory))
             {
                 CTHUD.CurrentMessageBox = mboxFileNotFound;
@@ -637,16 +637,16 @@ namespace CuteThingsDyingViolently
                 {
                     if (!isMulti)
                     {
-                        fullDirectory = Path.Combine("Content\\Levels\\SP\\", levelToProcess + ".sav");
+                        fullDirectory = Path.Combine("Content", "Levels", "SP", levelToProcess + ".sav");
                     }
                     else
                     {
-                        fullDirectory = Path.Combine("Content\\Levels\\MP\\", levelToProcess + ".sav");
+                        fullDirectory = Path.Combine("Content", "Levels", "MP", levelToProcess + ".sav");
                     }
                 }
                 else if (LoadType == LoadLevelType.Special)
                 {
-                    fullDirectory = Path.Combine("Content\\Levels\\Special\\", levelToProcess + ".sav");
+                    fullDirectory = Path.Combine("Content", "Levels", "Special", levelToProcess + ".sav");
                 }
 
                 if (!File.Exists(fullDirectory))
@@ -844,7 +844,7 @@ namespace CuteThingsDyingViolently
                 return;
             }
 
-            string saveLevelPath = levelToSave.RulesetType == RulesetType.SP ? Path.Combine("CustomSP\\")
+            string saveLevelPath = levelToSave.RulesetType == RulesetType.Singleplayer ? Path.Combine("CustomSP\\")
                 : Path.Combine("CustomMP\\");
             saveLevelPath = saveLevelPath + levelToSave.Name + ".sav";
 

@@ -50,7 +50,7 @@ namespace CuteThingsDyingViolently
         /// </summary>
         public override void Clone(Level level)
         {
-            if (level.RulesetType == MultiplayerRulesets.Single)
+            if (level.RulesetType == RulesetType.Singleplayer)
             {
                 if (level.MP_TargetPlayer1 < 0)
                 {

@@ -337,7 +337,7 @@ namespace CuteThingsDyingViolently
             // offset argument is not used.
             ReferenceOffset = this.Position - this.Parent.Position;
 
-            AnimationCurrent = new Animation(AnimationFrame, CTIngame.texElectricity, 12, 8);
+            AnimationCurrent = new Animation(AnimationFrame, CTIngame.texElectricity, 12, 8, 0);
             AnimationList.Add("Idle", AnimationCurrent);
             AnimationList["Idle"].Play(true);
 

@@ -40,7 +40,7 @@ namespace CuteThingsDyingViolently
         {
             if (this == collider)
             {
-                if (collidee.CollisionRules == CollisionRules.Buzzsaw || collidee.CollisionRules == CollisionRules.Normal || collidee.CollisionRules == CollisionRules.Spikes)
+                if (collidee.CollisionRules == CollisionRules.Buzzsaw || collidee.CollisionRules == CollisionRules.Solid || collidee.CollisionRules == CollisionRules.Spikes)
                 {
                     this.ScheduleRemoval = true;
                     // Two splashes at one point. Each Splash picks its own random rotation, so

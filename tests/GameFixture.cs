@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using CuteThingsDyingViolently;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Storage;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One real game for all tests, created and stepped on one thread of its own (its GL context
+    /// belongs to that thread). Keyboard input is handed in through CTMain.KeyState.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        readonly Thread thread;
+        public CTMain Game;
+        public readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        public GameFixture()
+        {
+            StorageDevice.RootDirectory = SaveFolder;
+            thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); });
+            thread.Start();
+            Run(() =>
+            {
+                Game = new CTMain();
+                // The game's own switch that stops it polling the real keyboard and mouse.
+                typeof(CTMain).GetField("DisableKBM", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Game, true);
+            });
+        }
+
+        /// <summary>Runs an action on the game's thread and waits for it.</summary>
+        public void Run(Action action)
+        {
+            ExceptionDispatchInfo error = null;
+            using var done = new ManualResetEventSlim();
+            work.Add(() =>
+            {
+                try { action(); }
+                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                finally { done.Set(); }
+            });
+            done.Wait();
+            error?.Throw();
+        }
+
+        // MonoGame runs the GL work queued by other threads (the game's bulk load) from its own
+        // run loop, which RunOneFrame leaves out.
+        static readonly MethodInfo runQueuedWork = typeof(Microsoft.Xna.Framework.Game).Assembly
+            .GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+
+        void Step()
+        {
+            Game.RunOneFrame();
+            runQueuedWork.Invoke(null, null);
+        }
+
+        public void Frames(int count) => Run(() => { for (int i = 0; i < count; i++) Step(); });
+
+        /// <summary>Steps frames until the condition holds; fails after maxFrames.</summary>
+        public void StepUntil(Func<bool> condition, int maxFrames = 1200)
+        {
+            bool met = false;
+            Run(() =>
+            {
+                for (int i = 0; i < maxFrames && !(met = condition()); i++) Step();
+            });
+            Assert.True(met, "condition not reached in " + maxFrames + " frames; " + CTMain.GameState + ", " + CTMain.LoadState
+                + ", box: " + (CTHUD.MessageBoxOpen ? CTHUD.CurrentMessageBox?.Message?.Text : "none"));
+        }
+
+        /// <summary>Holds the keys down for a few frames, then lets go for a few.</summary>
+        public void Press(params Keys[] keys)
+        {
+            Run(() => CTMain.KeyState = new KeyboardState(keys));
+            Frames(3);
+            Run(() => CTMain.KeyState = new KeyboardState());
+            Frames(3);
+        }
+
+        /// <summary>From "Press START" to the main menu, once.</summary>
+        public void StartToMainMenu()
+        {
+            if (CTMain.GameState != GameState.Setup) return;
+            Frames(5);
+            Press(Keys.Enter);
+            StepUntil(() => CTMain.GameState == GameState.MainMenu && !CTMain.MenuTransitioning);
+        }
+
+        public void Dispose()
+        {
+            try { Run(() => Game.Dispose()); } catch { }
+            work.CompleteAdding();
+            thread.Join(5000);
+            try { Directory.Delete(SaveFolder, true); } catch { }
+        }
+    }
+
+    [CollectionDefinition("game")]
+    public class GameCollection : ICollectionFixture<GameFixture> { }
+}
