@@ -93,6 +93,25 @@ namespace Game.Tests
             StepUntil(() => CTMain.GameState == GameState.MainMenu && !CTMain.MenuTransitioning);
         }
 
+        /// <summary>Closes message boxes with E, as a player does.</summary>
+        public void CloseMessageBoxes()
+        {
+            for (int i = 0; i < 5 && CTHUD.MessageBoxOpen; i++) Press(Keys.E);
+            Assert.False(CTHUD.MessageBoxOpen);
+        }
+
+        /// <summary>Moves down the main menu to an entry and presses Enter.</summary>
+        public void SelectMainMenuEntry(int entry)
+        {
+            CloseMessageBoxes();
+            Run(() => CTMainMenu.MainMenu.ResetPosition());
+            for (int i = 0; i < entry; i++) Press(Keys.Down);
+            Assert.Equal(entry, CTMainMenu.MainMenu.CurrentSelection);
+            Press(Keys.Enter);
+        }
+
+        public void WaitForMenus() => StepUntil(() => !CTMain.MenuTransitioning && !CTMain.bTransitioning);
+
         public void Dispose()
         {
             try { Run(() => Game.Dispose()); } catch { }

@@ -1,0 +1,57 @@
+using CuteThingsDyingViolently;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("game")]
+    public class MainMenuTests
+    {
+        readonly GameFixture game;
+        public MainMenuTests(GameFixture game) { this.game = game; }
+
+        void BackToMainMenu()
+        {
+            game.Press(Keys.Escape);
+            game.StepUntil(() => CTMain.GameState == GameState.MainMenu && CTMainMenu.MainMenu.Active && !CTMain.MenuTransitioning);
+        }
+
+        [Fact]
+        public void EachEntryLeadsToItsScreenAndEscapeComesBack()
+        {
+            game.StartToMainMenu();
+
+            game.SelectMainMenuEntry(0);
+            game.WaitForMenus();
+            Assert.True(CTMainMenu.SPTrialMenu.Active);
+            Assert.Equal(10, CTMainMenu.SPTrialMenu.MenuEntryList.Count);
+            BackToMainMenu();
+
+            game.SelectMainMenuEntry(1);
+            game.WaitForMenus();
+            Assert.True(CTMainMenu.menuSpecialLevels.Active);
+            BackToMainMenu();
+
+            game.SelectMainMenuEntry(2);
+            game.WaitForMenus();
+            Assert.True(CTMainMenu.menuCustomLevels.Active);
+            BackToMainMenu();
+
+            game.SelectMainMenuEntry(3);
+            game.StepUntil(() => CTMain.GameState == GameState.MultiplayerMenu && !CTMain.MenuTransitioning);
+            Assert.True(CTMultiplayerMenu.menuMultiplayer.Active);
+            BackToMainMenu();
+
+            game.SelectMainMenuEntry(4);
+            game.StepUntil(() => CTMain.GameState == GameState.LevelEditor && !CTMain.MenuTransitioning);
+            Assert.True(CTLevelEditor.menuStartupOptions.Active);
+            game.CloseMessageBoxes();
+            BackToMainMenu();
+
+            game.SelectMainMenuEntry(5);
+            game.StepUntil(() => CTMain.GameState == GameState.Options && !CTMain.MenuTransitioning);
+            Assert.True(CTOptions.menuOptions.Active);
+            BackToMainMenu();
+        }
+    }
+}
