@@ -110,6 +110,17 @@ namespace Game.Tests
             Press(Keys.Enter);
         }
 
+        /// <summary>The save as it stands on disk, or null while it is missing or being written.</summary>
+        public PlayerStoredInfo PlayerInfoOnDisk()
+        {
+            try
+            {
+                using var stream = File.OpenRead(Path.Combine(SaveFolder, "CTDV", "playerinfo.sav"));
+                return (PlayerStoredInfo)new System.Xml.Serialization.XmlSerializer(typeof(PlayerStoredInfo)).Deserialize(stream);
+            }
+            catch (Exception) { return null; }
+        }
+
         public void WaitForMenus() => StepUntil(() => !CTMain.MenuTransitioning && !CTMain.bTransitioning);
 
         public void Dispose()

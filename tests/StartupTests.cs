@@ -18,7 +18,7 @@ namespace Game.Tests
             Assert.Equal(GameState.MainMenu, CTMain.GameState);
             Assert.True(CTMainMenu.MainMenu.Active);
             Assert.Equal(60, CTMain.PlayerBestResults.Count);
-            game.StepUntil(() => File.Exists(Path.Combine(game.SaveFolder, "CTDV", "playerinfo.sav")));
+            game.StepUntil(() => game.PlayerInfoOnDisk() != null);
         }
     }
 }
