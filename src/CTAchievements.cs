@@ -358,7 +358,7 @@ namespace CuteThingsDyingViolently
             // Immediate mode is needed so each Pass.Apply before a Draw changes the grayscale
             // state for that one sprite.
             CTIngame.fxGrayscale.CurrentTechnique = CTIngame.fxGrayscale.Techniques["Grayscale"];
-            CTMain.BeginSpritebatch(SpriteSortMode.Immediate, CTIngame.BlendStateAlphaBlend, null, null, null, CTIngame.fxGrayscale);
+            CTMain.SpriteBatch.Begin(SpriteSortMode.Immediate, CTIngame.BlendStateAlphaBlend, null, null, null, CTIngame.fxGrayscale);
             CTIngame.fxGrayscale.Parameters["Enabled"].SetValue(true);
             CTIngame.fxGrayscale.CurrentTechnique.Passes[0].Apply();
             CTMain.SpriteBatch.Draw(CTHUD.texTitleAchievements, CTHUD.vecTitlePos, null, CTHUD.cWhite, 0, CTHUD.vecTitleOrigin, 1, SpriteEffects.None, 1f);
@@ -389,7 +389,7 @@ namespace CuteThingsDyingViolently
             // because they do not follow TransitionOffset.
             if (!CTMain.MenuTransitioning)
             {
-                CTMain.BeginSpritebatch(SpriteSortMode.BackToFront, CTIngame.BlendStateAlphaBlend);
+                CTMain.SpriteBatch.Begin(SpriteSortMode.BackToFront, CTIngame.BlendStateAlphaBlend);
                 if (currentSelection > -1)
                 {
                     // Layer depths of 0.5, 0.4 and 0 under BackToFront put the glow behind the
@@ -402,7 +402,7 @@ namespace CuteThingsDyingViolently
 
                 CTMain.SpriteBatch.End();
 
-                CTMain.BeginSpritebatch();
+                CTMain.SpriteBatch.Begin();
                 // The lock sits toward the icon's lower right: the offset of 48 is scaled together
                 // with the icon.
                 for (int i = 0; i < 24; i++) if (!CTMain.PlayerInfo.SpecialUnlocked[Saves[i]] && IsAchievementInDemo(Reorder[i]))

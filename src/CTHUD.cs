@@ -123,6 +123,11 @@ namespace CuteThingsDyingViolently
         public static Texture2D btnLStick, btnRStick;
         public static Texture2D btnRTrig, btnLTrig;
         public static Texture2D btnDUp, btnDDown, btnDLeft, btnDRight;
+        // Drawn only by the PC screens (CTAchievements, CTOptionsPC and their controls), which the
+        // game does not construct, so they are not loaded.
+        public static Texture2D[] texAchievement, texAchievementIcon;
+        public static Texture2D texAchievementGlow, texAchievementLock, texDefault, texDefaultGlow, texUnavailable, texTitleAchievements,
+            texTitleRemappingControls, texButtonClick, texButtonLight, texExitClick, texExitLight, texDropdownClick;
         public static Texture2D texTitleCampaign, texTitleCustomMP, texTitleCustomSP, texTitleDeleteLevel, texTitleLevelEditor;
         public static Texture2D texTitleCreateLevel, texTitleLoadLevel, texTitleNewLevel, texTitleOptions, texTitleSpecial;
         public static Texture2D texTitlePowerups, texTitleMPcustom, texTitleMPofficial, texTitleMultiplayer;
@@ -148,6 +153,8 @@ namespace CuteThingsDyingViolently
         // these are the containers for the colors that Xenon uses for fonts and such
         public static Color cWhite, cBlack, cBlue, cRed, cGray, cDarkGray, cTranslucentDim, cTranslucent, cTransparentBlack, cInvisible, cSkyBlue;
         public static Color cOrange, cGold, cSalmon, cLilac, cGoldenrod, cMaroon, cObscure;
+        // Used by the PC screens (CTAchievements, CTOptionsPC and their controls).
+        public static Color cPink = Color.HotPink, cGrayMedium = Color.Gray;
         #endregion
         #endregion
 
@@ -1509,7 +1516,7 @@ namespace CuteThingsDyingViolently
                                     DrawOutline(msg);
                                 }
 
-                                CTMain.SpriteBatch.DrawString(msg.Font, msg.Text, msg.Position, msg.Color);
+                                CTMain.SpriteBatch.DrawString(msg.Font, msg.Text, msg.Position, msg.DrawColor);
                                 #region This section was actually written after it shipped..
                                 foreach (ButtonMsgInfo bmi in msg.ButtonList)
                                 {
@@ -1719,7 +1726,7 @@ namespace CuteThingsDyingViolently
             }
         }
 
-        private void DrawOutline(SpriteFont font, string str, Vector2 position, Color color, float offset)
+        public void DrawOutline(SpriteFont font, string str, Vector2 position, Color color, float offset)
         {
             for (int i = -1; i < 2; i++)
             {

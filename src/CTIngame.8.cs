@@ -158,6 +158,7 @@ namespace CuteThingsDyingViolently
         public static float sortCritters = 0.20f;  //Your pets
 
         public static float sortSprings = 0.15f;
+        public static float sortStopBlocks = 0.8f; //Stop signs, with the physical items
 
         public static float sortParticleFX = 0.10f;
 

@@ -202,6 +202,8 @@ namespace CuteThingsDyingViolently
         #region Game World Effects
 
         public static Effect fxSceneMask;
+        // Drawn with only by CTAchievements, which the game does not construct, so it is not loaded.
+        public static Effect fxGrayscale;
         public static Effect fxDecal;
         public static Effect fxSelection;
         public static Effect fxBlur;

@@ -147,6 +147,13 @@ namespace CuteThingsDyingViolently
         public static List<int> PlayerBestResults = new List<int>();
         public static List<string> strPlayerBestResults = new List<string>();
         public static List<int> PlayerBestPossible = new List<int>();
+        //PC settings and store (CTOptionsPC, PCOperations)
+        public static PlayerOptionsInfo PlayerOptions = new PlayerOptionsInfo();
+        public static GameType GameType;
+        public static Point MousePoint
+        {
+            get { return new Point(MouseState.X, MouseState.Y); }
+        }
 
         //Campaign data
         public static List<string> SPCampaignList = new List<string>();

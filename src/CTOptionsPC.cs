@@ -409,7 +409,7 @@ namespace CuteThingsDyingViolently
 
         void DrawRemapping(GameTime gameTime)
         {
-            CTMain.BeginSpritebatch();
+            CTMain.SpriteBatch.Begin();
 
             decoyMenu.Draw();
             // The title is hidden while the other menu is leaving so the two titles are not drawn
@@ -424,7 +424,7 @@ namespace CuteThingsDyingViolently
 
         void DrawOptionMenu(GameTime gameTime)
         {
-            CTMain.BeginSpritebatch();
+            CTMain.SpriteBatch.Begin();
 
             menuOptions.Draw();
 

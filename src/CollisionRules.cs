@@ -17,5 +17,6 @@ namespace CuteThingsDyingViolently
         Oildrum,
         Prison,
         Zapping,
+        StopBlock,
     }
 }

@@ -94,6 +94,11 @@ namespace CuteThingsDyingViolently
         [XmlIgnore]
         public float InitOffsetAmount = 0;
         public float Scale = 1f;
+        /// <summary>
+        /// Glow opacity, 0 to 1, faded by LightGlow.
+        /// </summary>
+        [XmlIgnore]
+        public float Alpha = 1f;
         public float ScaleLevelEditor = 1f;
         public Vector2 Origin = new Vector2();
         public float Rotation = 0;

@@ -124,6 +124,10 @@ namespace CuteThingsDyingViolently
         /// </summary>
         public int FirstUnlock;
         public bool ContainsUnlockables;
+        /// <summary>
+        /// Set by the PC screens for menus that only lay out their entries.
+        /// </summary>
+        public bool StaticList;
         public bool FilterBestResults;
 
         #region Optimizations

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 
 
@@ -25,6 +26,42 @@ namespace CuteThingsDyingViolently
 
     public class Message
     {
+        // Clickable text on the PC screens: drawn in its hover colour while the mouse is over it.
+        bool clickable;
+        Color hoverColor;
+
+        public void MakeClickable(Color color)
+        {
+            clickable = true;
+            hoverColor = color;
+        }
+
+        bool Hovered
+        {
+            get
+            {
+                Vector2 size = Font.MeasureString(Text);
+                return clickable && Visible && new Rectangle((int)Position.X, (int)Position.Y, (int)size.X, (int)size.Y).Contains(CTMain.MousePoint);
+            }
+        }
+
+        public Color DrawColor
+        {
+            get { return Hovered ? hoverColor : Color; }
+        }
+
+        /// <summary>
+        /// True in the frame the left mouse button is released over clickable text.
+        /// </summary>
+        public bool WasClicked
+        {
+            get
+            {
+                return Hovered && CTMain.MouseState.LeftButton == ButtonState.Released &&
+                    CTMain.OldMouseState.LeftButton == ButtonState.Pressed;
+            }
+        }
+
         public string Text;
         public SpriteFont Font;
         public float DisplayTime;

@@ -44,6 +44,11 @@ namespace CuteThingsDyingViolently
         private static bool saveInProcess = false;
         private static bool loadInProcess = false;
 
+        public static bool SaveInProcess
+        {
+            get { return saveInProcess; }
+        }
+
         public static bool IsSaving
         {
             get { return isSaving; }
@@ -791,6 +796,49 @@ namespace CuteThingsDyingViolently
                 stream.Close();
                 isSaving = false;
                 saveInProcess = false;
+            }
+
+            ResolveStorage();
+        }
+
+        public static void ScheduleSavePlayerOptions()
+        {
+            if (!saveInProcess)
+            {
+                ThreadPool.QueueUserWorkItem(new WaitCallback(StorageHandler.SavePlayerOptions));
+                saveInProcess = true;
+            }
+        }
+
+        //thread for saving the PC options to file, as SavePlayerProgress does the player info
+        public static void SavePlayerOptions(Object obj)
+        {
+            if (Device == null || !Device.IsConnected)
+            {
+                CTHUD.CurrentMessageBox = Device == null ? mboxDeviceNotDetected : mboxDeviceRemoved;
+                ResolveStorage();
+                return;
+            }
+
+            if (Container == null || Container.IsDisposed)
+                Container = OpenContainer(Device);
+
+            if (Container == null)
+            {
+                ResolveStorage();
+                return;
+            }
+
+            string saveOptionsPath = "playeroptions.sav";
+            isSaving = true;
+
+            if (Container.FileExists(saveOptionsPath))
+                Container.DeleteFile(saveOptionsPath);
+
+            using (Stream stream = Container.CreateFile(saveOptionsPath))
+            {
+                XmlSerializer serializer = new XmlSerializer(typeof(PlayerOptionsInfo));
+                serializer.Serialize(stream, CTMain.PlayerOptions);
             }
 
             ResolveStorage();
