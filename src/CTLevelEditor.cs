@@ -627,6 +627,9 @@ namespace CuteThingsDyingViolently
                             CTMain.Audio.PlaySound(AudioManager.sndMenuClick);
                             msgDeleteLevel.Visible = false;
                             CTHUD.CurrentMessageBox = null;
+                            // SaveLevelList below adds the level last edited to the list, which
+                            // would bring a deleted level's name back.
+                            LevelCurrent = null;
                             // Copying the current state into the old state swallows this press, so
                             // the same A press does not open the confirm box again next frame.
                             CTMain.OldPadState = CTMain.PadState;

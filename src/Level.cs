@@ -63,7 +63,7 @@ namespace CuteThingsDyingViolently
         public Type Type;
         public bool Visible = true;
         public bool ScheduleRemoval = false;
-        public int Activator = -1;
+        public int Activator = 0;
         public int UniqueID;
         public bool IsPhysical;
         public bool IsSolidObject = false;

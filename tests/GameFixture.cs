@@ -84,6 +84,14 @@ namespace Game.Tests
             Frames(3);
         }
 
+        /// <summary>Puts the mouse at a point, with buttons held or not, for two frames.</summary>
+        public void Mouse(int x, int y, bool left = false, bool right = false)
+        {
+            Run(() => CTMain.MouseState = new MouseState(x, y, 0, left ? ButtonState.Pressed : ButtonState.Released,
+                ButtonState.Released, right ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            Frames(2);
+        }
+
         /// <summary>From "Press START" to the main menu, once.</summary>
         public void StartToMainMenu()
         {
