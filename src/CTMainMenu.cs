@@ -143,6 +143,8 @@ namespace CuteThingsDyingViolently
             {
                 if (obj.Type == typeof(Critter) && !obj.Enabled)
                     count++;
+                // Only counted, never played: let go of the handlers the constructors hooked up.
+                obj.Unsubcribe();
             }
             return count;
         }

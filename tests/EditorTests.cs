@@ -47,7 +47,7 @@ namespace Game.Tests
         [Fact]
         public void LevelIsBuiltSavedListedLoadedAndDeleted()
         {
-            game.StartToMainMenu();
+            game.ToMainMenu();
             game.SelectMainMenuEntry(4);
             game.StepUntil(() => CTMain.GameState == GameState.LevelEditor && !CTMain.MenuTransitioning);
 

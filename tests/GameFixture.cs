@@ -72,7 +72,7 @@ namespace Game.Tests
                 for (int i = 0; i < maxFrames && !(met = condition()); i++) Step();
             });
             Assert.True(met, "condition not reached in " + maxFrames + " frames; " + CTMain.GameState + ", " + CTMain.LoadState
-                + ", box: " + (CTHUD.MessageBoxOpen ? CTHUD.CurrentMessageBox?.Message?.Text : "none"));
+                + ", transitioning " + CTMain.bTransitioning + "/" + CTMain.MenuTransitioning + ", campaign list " + CTMainMenu.SPCampaignMenu.Active + ", box: " + (CTHUD.MessageBoxOpen ? CTHUD.CurrentMessageBox?.Message?.Text : "none"));
         }
 
         /// <summary>Holds the keys down for a few frames, then lets go for a few.</summary>
@@ -101,6 +101,27 @@ namespace Game.Tests
             StepUntil(() => CTMain.GameState == GameState.MainMenu && !CTMain.MenuTransitioning);
         }
 
+        /// <summary>Starts the game if needed and backs out with Escape to the main menu.</summary>
+        public void ToMainMenu()
+        {
+            StartToMainMenu();
+            CloseMessageBoxes();
+            for (int i = 0; i < 6 && !(CTMain.GameState == GameState.MainMenu && CTMainMenu.MainMenu.Active); i++)
+            {
+                Press(Keys.Escape);
+                WaitForMenus();
+            }
+            StepUntil(() => CTMain.GameState == GameState.MainMenu && CTMainMenu.MainMenu.Active && !CTMain.MenuTransitioning);
+        }
+
+        /// <summary>Moves a menu's selection to an entry with Up and Down.</summary>
+        public void SelectEntry(Func<MenuSystem> menu, int entry)
+        {
+            for (int i = 0; i < 80 && menu().CurrentSelection != entry; i++)
+                Press(menu().CurrentSelection < entry ? Keys.Down : Keys.Up);
+            Assert.Equal(entry, menu().CurrentSelection);
+        }
+
         /// <summary>Closes message boxes with E, as a player does.</summary>
         public void CloseMessageBoxes()
         {
@@ -112,9 +133,7 @@ namespace Game.Tests
         public void SelectMainMenuEntry(int entry)
         {
             CloseMessageBoxes();
-            Run(() => CTMainMenu.MainMenu.ResetPosition());
-            for (int i = 0; i < entry; i++) Press(Keys.Down);
-            Assert.Equal(entry, CTMainMenu.MainMenu.CurrentSelection);
+            SelectEntry(() => CTMainMenu.MainMenu, entry);
             Press(Keys.Enter);
         }
 

@@ -19,7 +19,7 @@ namespace Game.Tests
         [Fact]
         public void EachEntryLeadsToItsScreenAndEscapeComesBack()
         {
-            game.StartToMainMenu();
+            game.ToMainMenu();
 
             game.SelectMainMenuEntry(0);
             game.WaitForMenus();

@@ -13,7 +13,7 @@ namespace Game.Tests
         [Fact]
         public void ChangedOptionsAreSavedOnLeavingAndLoadedAgain()
         {
-            game.StartToMainMenu();
+            game.ToMainMenu();
             game.SelectMainMenuEntry(5);
             game.StepUntil(() => CTMain.GameState == GameState.Options && !CTMain.MenuTransitioning);
             int music = CTMain.PlayerInfo.VolumeMusic, profanity = CTMain.PlayerInfo.Profanity;

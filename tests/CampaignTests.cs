@@ -1,0 +1,105 @@
+using System.Linq;
+using CuteThingsDyingViolently;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("game")]
+    public class CampaignTests
+    {
+        readonly GameFixture game;
+        public CampaignTests(GameFixture game) { this.game = game; }
+
+        MenuSystem List() => Guide.IsTrialMode ? CTMainMenu.SPTrialMenu : CTMainMenu.SPCampaignMenu;
+
+        /// <summary>Opens the campaign (or trial) list and starts one of its levels.</summary>
+        void StartLevel(int entry)
+        {
+            game.ToMainMenu();
+            game.SelectMainMenuEntry(0);
+            game.WaitForMenus();
+            game.StepUntil(() => !List().MenuEntryList.Any(e => e.UpdateBounceAmount > 0));
+            game.SelectEntry(List, entry);
+            game.Press(Keys.Enter);
+            game.StepUntil(() => CTMain.GameState == GameState.Ingame && !CTMain.bTransitioning);
+        }
+
+        void WaitUntilBackInList(int maxFrames = 3000) => game.StepUntil(() => CTMain.GameState == GameState.MainMenu && List().Active && !CTMain.bTransitioning, maxFrames);
+
+        /// <summary>Levels before the entry count as beaten, so the entry is open.</summary>
+        void OpenUpTo(int entry) => game.Run(() =>
+        {
+            Assert.Equal(60, CTMain.PlayerBestResults.Count);
+            for (int i = 0; i < entry; i++)
+                CTMain.PlayerBestResults[i] = System.Math.Max(1, CTMain.PlayerBestResults[i]);
+        });
+
+        [Fact]
+        public void WonTrialLevelKeepsItsBestResultAndOpensTheNext()
+        {
+            StartLevel(0);
+            Assert.Equal(CTMainMenu.SPCampaignShadowList[0], CTIngame.LevelCurrent.Name);
+            WaitUntilBackInList();
+
+            Assert.Equal(CTMain.PlayerBestPossible[0], CTMain.PlayerBestResults[0]);
+            game.StepUntil(() => game.PlayerInfoOnDisk()?.PlayerBestResults[0] == CTMain.PlayerBestPossible[0]);
+            game.StepUntil(() => CTMainMenu.SPTrialMenu.MenuEntryList[1].Enabled);
+        }
+
+        [Fact]
+        public void LevelWhereEveryCritterDiedOffersRetry()
+        {
+            StartLevel(0);
+            game.Run(() =>
+            {
+                foreach (LevelObject o in CTIngame.LevelCurrent.ListAllObjects.ToList())
+                    if (o is Critter critter) critter.Kill(DeathType.Burned, null);
+            });
+            game.StepUntil(() => CTIngame.msgEverythingDied.Visible);
+
+            game.Press(Keys.E);
+            game.StepUntil(() => CTIngame.LevelCurrent != null && !CTIngame.msgEverythingDied.Visible &&
+                CTIngame.LevelCurrent.ListAllObjects.OfType<Critter>().Any(c => !c.Dead));
+            WaitUntilBackInList();
+        }
+
+        [Fact]
+        public void TrialStopsFiveSecondsIntoTheBossLevelAndOffersToBuy()
+        {
+            game.ToMainMenu();
+            OpenUpTo(9);
+            StartLevel(9);
+            Assert.Equal(CTMainMenu.SPCampaignShadowList[9], CTIngame.LevelCurrent.Name);
+            game.StepUntil(() => CTHUD.MessageBoxOpen && CTHUD.CurrentMessageBox == CTIngame.mboxTrialEnd);
+            Assert.True(CTIngame.LevelCurrent.InternalTimer > 5f);
+
+            // Buying through the stand-in marketplace buys nothing, so the box comes back.
+            game.Press(Keys.X);
+            Assert.True(Guide.IsTrialMode);
+            game.StepUntil(() => CTHUD.MessageBoxOpen && CTHUD.CurrentMessageBox == CTIngame.mboxTrialEnd);
+            game.Press(Keys.Escape);
+            WaitUntilBackInList();
+        }
+
+        [Fact]
+        public void FinalLevelOfTheFullGameRollsTheCreditsThenReturnsToTheList()
+        {
+            Guide.IsTrialMode = false;
+            try
+            {
+                game.ToMainMenu();
+                OpenUpTo(59);
+                StartLevel(59);
+                Assert.Equal("The F$@! Stops Here", CTIngame.LevelCurrent.Name);
+                game.StepUntil(() => CTMain.GameState == GameState.Credits, 3000);
+                WaitUntilBackInList(12000);
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+            }
+        }
+    }
+}
