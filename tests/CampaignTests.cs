@@ -1,5 +1,6 @@
 using System.Linq;
 using CuteThingsDyingViolently;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -46,6 +47,30 @@ namespace Game.Tests
             Assert.Equal(CTMain.PlayerBestPossible[0], CTMain.PlayerBestResults[0]);
             game.StepUntil(() => game.PlayerInfoOnDisk()?.PlayerBestResults[0] == CTMain.PlayerBestPossible[0]);
             game.StepUntil(() => CTMainMenu.SPTrialMenu.MenuEntryList[1].Enabled);
+        }
+
+        [Fact]
+        public void MouseFlickLaunchesTheCritterUnderTheCursorAndPauseQuits()
+        {
+            StartLevel(0);
+            game.Press(Keys.W);
+            Assert.True(CTIngame.AtDOL);
+            Point cursor = CTIngame.posTargetPlayer[0].ToPoint();
+            Critter critter = null;
+            game.StepUntil(() => (critter = CTIngame.LevelCurrent.ListAllObjects.OfType<Critter>()
+                .FirstOrDefault(c => c.BoundingRectangle.Contains(cursor))) != null);
+
+            // Pull away from the cursor like a slingshot, then let go.
+            for (int i = 1; i <= 4; i++) game.Mouse(cursor.X - 12 * i, cursor.Y + 12 * i, left: true);
+            game.Mouse(cursor.X - 48, cursor.Y + 48);
+            Assert.Same(critter, Critter.CritterLastFlicked);
+            Assert.True(critter.Velocity.Y < 0 && critter.Velocity.X > 0);
+            game.Press(Keys.W);
+
+            game.Press(Keys.Tab);
+            Assert.True(CTHUD.MessageBoxOpen);
+            game.Press(Keys.Escape);
+            WaitUntilBackInList();
         }
 
         [Fact]
