@@ -1111,7 +1111,7 @@ namespace CuteThingsDyingViolently
                         if (CTMain.GameState == GameState.Ingame)
                         {
                             if (LevelCurrent.SpecialLevel == false)
-                                StorageHandler.ScheduleLoadLevel(LevelCurrent.Name);
+                                StorageHandler.ScheduleLoadLevel(LevelCurrent.Name, CTMainMenu.menuLastActive == 2 ? LoadLevelType.Custom : LoadLevelType.Campaign, false);
                             else
                                 StorageHandler.ScheduleLoadLevel(LevelCurrent.Name, LoadLevelType.Special, false);
                         }

@@ -1,0 +1,50 @@
+using System.IO;
+using System.Linq;
+using CuteThingsDyingViolently;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("game")]
+    public class CustomLevelTests
+    {
+        readonly GameFixture game;
+        public CustomLevelTests(GameFixture game) { this.game = game; }
+
+        [Fact]
+        public void CustomLevelPlaysFromTheMenuAndRetriesFromTheSaveFolder()
+        {
+            game.ToMainMenu();
+            // A level the player saved: any single player level file in the custom folder.
+            string folder = Path.Combine(game.SaveFolder, "CTDV", "CustomSP");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Mine.sav"), File.ReadAllText(Path.Combine("Content", "Levels", "SP", "Level 1-1.sav"))
+                .Replace("<Name>Level 1-1</Name>", "<Name>Mine</Name>"));
+            game.Run(() =>
+            {
+                CTLevelEditor.LLContainer.SPList.Add("Mine");
+                CTMainMenu.customLevelsUpdated = true;
+            });
+
+            game.SelectMainMenuEntry(2);
+            game.WaitForMenus();
+            game.SelectEntry(() => CTMainMenu.menuCustomLevels, CTLevelEditor.LLContainer.SPList.IndexOf("Mine"));
+            game.Press(Keys.Enter);
+            game.StepUntil(() => CTMain.GameState == GameState.Ingame && !CTMain.bTransitioning);
+            Assert.Equal(2, CTMainMenu.menuLastActive);
+
+            game.Run(() =>
+            {
+                foreach (LevelObject o in CTIngame.LevelCurrent.ListAllObjects.ToList())
+                    if (o is Critter critter) critter.Kill(DeathType.Burned, null);
+            });
+            game.StepUntil(() => CTIngame.msgEverythingDied.Visible);
+            game.Press(Keys.E);
+            game.StepUntil(() => CTIngame.LevelCurrent != null && !CTIngame.msgEverythingDied.Visible &&
+                CTIngame.LevelCurrent.ListAllObjects.OfType<Critter>().Any(c => !c.Dead));
+
+            game.StepUntil(() => CTMain.GameState == GameState.MainMenu && CTMainMenu.menuCustomLevels.Active && !CTMain.bTransitioning, 3000);
+        }
+    }
+}
