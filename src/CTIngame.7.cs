@@ -562,7 +562,7 @@ namespace CuteThingsDyingViolently
                 // Saws keeps the shortest time. Whole seconds are compared first, and the
                 // fractional timer only breaks a tie on seconds.
                 if (LevelCurrent.Ruleset.Special_TimerSeconds  < CTMain.PlayerInfo.Special_SawsSeconds ||
-                    (LevelCurrent.Ruleset.Special_TimerSeconds == CTMain.PlayerInfo.Special_SawsSeconds && LevelCurrent.Ruleset.Special_Timer < CTMain.PlayerInfo.Special_SawsTenths))
+                    (LevelCurrent.Ruleset.Special_TimerSeconds == CTMain.PlayerInfo.Special_SawsSeconds && (int)(LevelCurrent.Ruleset.Special_Timer * 1000f) < CTMain.PlayerInfo.Special_SawsTenths))
                 {
                     // A zero time is never stored as a record.
                     if(LevelCurrent.Ruleset.Special_TimerSeconds != 0f || LevelCurrent.Ruleset.Special_TimerTenths != 0f)

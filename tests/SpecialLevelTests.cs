@@ -47,5 +47,40 @@ namespace Game.Tests
                 Guide.IsTrialMode = true;
             }
         }
+    
+        [Fact]
+        public void RecordIsReplacedOnlyWhenBeaten()
+        {
+            game.ToMainMenu();
+            game.Run(() => CTMain.PlayerInfo.SpecialUnlocked[1] = true);
+            game.SelectMainMenuEntry(1);
+            game.WaitForMenus();
+            game.SelectEntry(() => CTMainMenu.menuSpecialLevels, 1);
+            game.Press(Keys.Enter);
+            game.StepUntil(() => CTMain.GameState == GameState.Ingame && !CTMain.bTransitioning);
+            Assert.Equal("specialSaws", CTIngame.LevelCurrent.Name);
+            Assert.Equal(1, CTMainMenu.menuLastActive);
+
+            // specialSaws keeps the shortest time: 10.7 s does not beat 10.5 s, 10.3 s does.
+            game.Run(() =>
+            {
+                Ruleset rules = CTIngame.LevelCurrent.Ruleset;
+                CTMain.PlayerInfo.Special_SawsSeconds = 10;
+                CTMain.PlayerInfo.Special_SawsTenths = 500;
+                rules.Special_TimerSeconds = 10;
+                rules.Special_TimerTenths = 7;
+                rules.Special_Timer = 0.7f;
+                CTMain.CTIngame.CheckSpecialLevelScores();
+                Assert.Equal(500, CTMain.PlayerInfo.Special_SawsTenths);
+                rules.Special_TimerTenths = 3;
+                rules.Special_Timer = 0.3f;
+                CTMain.CTIngame.CheckSpecialLevelScores();
+                Assert.Equal(300, CTMain.PlayerInfo.Special_SawsTenths);
+            });
+
+            game.Press(Keys.Tab);
+            game.Press(Keys.Escape);
+            game.StepUntil(() => CTMain.GameState == GameState.MainMenu && CTMainMenu.menuSpecialLevels.Active && !CTMain.bTransitioning, 3000);
+        }
     }
 }
