@@ -51,5 +51,52 @@ namespace Game.Tests
             Assert.Equal(!timer, CTMultiplayerMenu.bTimerNotScore);
             game.ToMainMenu();
         }
+    
+        /// <summary>Starts an official level the way Start! does (CTMultiplayerMenu.cs:672-705).</summary>
+        Ruleset StartMatch(string level, bool timer)
+        {
+            OpenMultiplayerMenu();
+            game.Run(() =>
+            {
+                CTMultiplayerMenu.bTimerNotScore = timer;
+                CTMultiplayerMenu.ScoreSelection = 0;
+                CTMultiplayerMenu.TimerSelection = 0;
+                CTMultiplayerMenu.selectedSource = 0;
+                StorageHandler.ScheduleLoadLevel(level, LoadLevelType.Campaign, true);
+                CTMain.bTransitioning = true;
+            });
+            game.StepUntil(() => CTMain.GameState == GameState.Ingame && !CTMain.bTransitioning);
+            Assert.Equal(RulesetType.Multiplayer, CTIngame.LevelCurrent.RulesetType);
+            return CTIngame.LevelCurrent.Ruleset;
+        }
+
+        void WaitForVictoryAndMenu(Ruleset rules, string winner)
+        {
+            game.StepUntil(() => rules.mp_msgVictory.Visible);
+            Assert.StartsWith(winner, rules.mp_msgVictory.Text);
+            game.StepUntil(() => CTMain.GameState == GameState.MultiplayerMenu && CTMultiplayerMenu.menuMultiplayer.Active && !CTMain.bTransitioning);
+        }
+
+        [Fact]
+        public void ScoreLimitDecidesTheMatch()
+        {
+            Ruleset rules = StartMatch("Hating Your Friends 101", false);
+            Assert.Equal(25, rules.mp_ScoreToGet);
+            game.Frames(30);
+            Assert.False(rules.mp_msgVictory.Visible);
+            game.Run(() => { rules.Tracker_P1Saves = 25; rules.Tracker_P2Saves = 10; });
+            WaitForVictoryAndMenu(rules, CTMultiplayerMenu.msgPlayer1Name.Text);
+        }
+
+        [Fact]
+        public void TimerDecidesTheMatch()
+        {
+            Ruleset rules = StartMatch("Think Inside The Box", true);
+            Assert.Equal(2, rules.mp_RemainingMinutes);
+            game.Run(() => { rules.mp_RemainingMinutes = 0; rules.mp_RemainingSeconds = 2; rules.Tracker_P1Saves = 1; rules.Tracker_P2Saves = 3; });
+            game.Frames(30);
+            Assert.False(rules.mp_msgVictory.Visible);
+            WaitForVictoryAndMenu(rules, CTMultiplayerMenu.msgPlayer2Name.Text);
+        }
     }
 }
