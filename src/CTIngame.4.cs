@@ -280,7 +280,9 @@ namespace CuteThingsDyingViolently
                 }
             }
 
-            if (msgSpecialComplete.Visible && !HasCheckedSpecialScores)
+            // The record is stored only after the rules have compared the run with the old one and
+            // filled in the result text, so a new best is not reported as a tie.
+            if (msgSpecialComplete.Visible && msgSpecialComplete.Text != "" && !HasCheckedSpecialScores)
                 CheckSpecialLevelScores();
 
             // Objects are ordered by their effective draw order. This happens before the highlight
