@@ -13,21 +13,9 @@ namespace Game.Tests
         readonly GameFixture game;
         public CampaignTests(GameFixture game) { this.game = game; }
 
-        MenuSystem List() => Guide.IsTrialMode ? CTMainMenu.SPTrialMenu : CTMainMenu.SPCampaignMenu;
+        void StartLevel(int entry) => game.StartCampaignLevel(entry);
 
-        /// <summary>Opens the campaign (or trial) list and starts one of its levels.</summary>
-        void StartLevel(int entry)
-        {
-            game.ToMainMenu();
-            game.SelectMainMenuEntry(0);
-            game.WaitForMenus();
-            game.StepUntil(() => !List().MenuEntryList.Any(e => e.UpdateBounceAmount > 0));
-            game.SelectEntry(List, entry);
-            game.Press(Keys.Enter);
-            game.StepUntil(() => CTMain.GameState == GameState.Ingame && !CTMain.bTransitioning);
-        }
-
-        void WaitUntilBackInList(int maxFrames = 3000) => game.StepUntil(() => CTMain.GameState == GameState.MainMenu && List().Active && !CTMain.bTransitioning, maxFrames);
+        void WaitUntilBackInList(int maxFrames = 3000) => game.StepUntil(() => CTMain.GameState == GameState.MainMenu && GameFixture.CampaignList().Active && !CTMain.bTransitioning, maxFrames);
 
         /// <summary>Levels before the entry count as beaten, so the entry is open.</summary>
         void OpenUpTo(int entry) => game.Run(() =>
@@ -77,16 +65,7 @@ namespace Game.Tests
         public void LevelWhereEveryCritterDiedOffersRetry()
         {
             StartLevel(0);
-            game.Run(() =>
-            {
-                foreach (LevelObject o in CTIngame.LevelCurrent.ListAllObjects.ToList())
-                    if (o is Critter critter) critter.Kill(DeathType.Burned, null);
-            });
-            game.StepUntil(() => CTIngame.msgEverythingDied.Visible);
-
-            game.Press(Keys.E);
-            game.StepUntil(() => CTIngame.LevelCurrent != null && !CTIngame.msgEverythingDied.Visible &&
-                CTIngame.LevelCurrent.ListAllObjects.OfType<Critter>().Any(c => !c.Dead));
+            game.KillAllCrittersAndRetry();
             WaitUntilBackInList();
         }
 

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using CuteThingsDyingViolently;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -30,19 +29,10 @@ namespace Game.Tests
             game.SelectMainMenuEntry(2);
             game.WaitForMenus();
             game.SelectEntry(() => CTMainMenu.menuCustomLevels, CTLevelEditor.LLContainer.SPList.IndexOf("Mine"));
-            game.Press(Keys.Enter);
-            game.StepUntil(() => CTMain.GameState == GameState.Ingame && !CTMain.bTransitioning);
+            game.EnterLevel();
             Assert.Equal(2, CTMainMenu.menuLastActive);
 
-            game.Run(() =>
-            {
-                foreach (LevelObject o in CTIngame.LevelCurrent.ListAllObjects.ToList())
-                    if (o is Critter critter) critter.Kill(DeathType.Burned, null);
-            });
-            game.StepUntil(() => CTIngame.msgEverythingDied.Visible);
-            game.Press(Keys.E);
-            game.StepUntil(() => CTIngame.LevelCurrent != null && !CTIngame.msgEverythingDied.Visible &&
-                CTIngame.LevelCurrent.ListAllObjects.OfType<Critter>().Any(c => !c.Dead));
+            game.KillAllCrittersAndRetry();
 
             game.StepUntil(() => CTMain.GameState == GameState.MainMenu && CTMainMenu.menuCustomLevels.Active && !CTMain.bTransitioning, 3000);
         }

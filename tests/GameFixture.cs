@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using CuteThingsDyingViolently;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
@@ -120,6 +121,41 @@ namespace Game.Tests
             for (int i = 0; i < 80 && menu().CurrentSelection != entry; i++)
                 Press(menu().CurrentSelection < entry ? Keys.Down : Keys.Up);
             Assert.Equal(entry, menu().CurrentSelection);
+        }
+
+        /// <summary>The campaign list the player sees: the trial list while in trial mode.</summary>
+        public static MenuSystem CampaignList() => Guide.IsTrialMode ? CTMainMenu.SPTrialMenu : CTMainMenu.SPCampaignMenu;
+
+        /// <summary>Opens the campaign (or trial) list from the main menu and starts one of its levels.</summary>
+        public void StartCampaignLevel(int entry)
+        {
+            ToMainMenu();
+            SelectMainMenuEntry(0);
+            WaitForMenus();
+            StepUntil(() => !CampaignList().MenuEntryList.Exists(e => e.UpdateBounceAmount > 0));
+            SelectEntry(CampaignList, entry);
+            EnterLevel();
+        }
+
+        /// <summary>Enter on a level list entry, then wait until the level has opened.</summary>
+        public void EnterLevel()
+        {
+            Press(Keys.Enter);
+            StepUntil(() => CTMain.GameState == GameState.Ingame && !CTMain.bTransitioning);
+        }
+
+        /// <summary>Every critter of the running level dies; E at the failure prompt restarts it.</summary>
+        public void KillAllCrittersAndRetry()
+        {
+            Run(() =>
+            {
+                foreach (LevelObject o in CTIngame.LevelCurrent.ListAllObjects.ToArray())
+                    if (o is Critter critter) critter.Kill(DeathType.Burned, null);
+            });
+            StepUntil(() => CTIngame.msgEverythingDied.Visible);
+            Press(Keys.E);
+            StepUntil(() => CTIngame.LevelCurrent != null && !CTIngame.msgEverythingDied.Visible &&
+                CTIngame.LevelCurrent.ListAllObjects.Exists(o => o is Critter c && !c.Dead));
         }
 
         /// <summary>Closes message boxes with E, as a player does.</summary>

@@ -1,4 +1,3 @@
-using System.Linq;
 using CuteThingsDyingViolently;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -25,12 +24,7 @@ namespace Game.Tests
                     CTMain.PlayerInfo.SpecialUnlocked[3] = false;
                     for (int i = 0; i < index; i++) CTMain.PlayerBestResults[i] = System.Math.Max(1, CTMain.PlayerBestResults[i]);
                 });
-                game.SelectMainMenuEntry(0);
-                game.WaitForMenus();
-                game.StepUntil(() => !CTMainMenu.SPCampaignMenu.MenuEntryList.Any(e => e.UpdateBounceAmount > 0));
-                game.SelectEntry(() => CTMainMenu.SPCampaignMenu, index);
-                game.Press(Keys.Enter);
-                game.StepUntil(() => CTMain.GameState == GameState.Ingame && !CTMain.bTransitioning);
+                game.StartCampaignLevel(index);
 
                 game.StepUntil(() => CTMain.PlayerInfo.SpecialUnlocked[3], 3000);
                 Assert.Equal(5, CTIngame.LevelCurrent.Ruleset.Tracker_CrittersSaved);
@@ -56,8 +50,7 @@ namespace Game.Tests
             game.SelectMainMenuEntry(1);
             game.WaitForMenus();
             game.SelectEntry(() => CTMainMenu.menuSpecialLevels, 1);
-            game.Press(Keys.Enter);
-            game.StepUntil(() => CTMain.GameState == GameState.Ingame && !CTMain.bTransitioning);
+            game.EnterLevel();
             Assert.Equal("specialSaws", CTIngame.LevelCurrent.Name);
             Assert.Equal(1, CTMainMenu.menuLastActive);
 
