@@ -700,7 +700,8 @@ namespace CuteThingsDyingViolently
                     if (CurrentMessageBox.Prompt == MessageBoxPrompt.Instructions)
                     {
                         // is the a button pressed?
-                        if (InputManager.CheckButtons(Buttons.A, PlayerCheck.OneOrTwo))
+                        if (InputManager.CheckButtons(Buttons.A, PlayerCheck.OneOrTwo) ||
+                            CTMain.KeyState.IsKeyDown(Keys.E) && !CTMain.OldKeyState.IsKeyDown(Keys.E))
                         {
                             // play a button click
                             CTMain.Audio.PlaySound(AudioManager.sndMenuClick);
@@ -716,7 +717,8 @@ namespace CuteThingsDyingViolently
                         }
 
                         // is the b button pressed?
-                        if (InputManager.CheckButtons(Buttons.B, PlayerCheck.OneOrTwo))
+                        if (InputManager.CheckButtons(Buttons.B, PlayerCheck.OneOrTwo) ||
+                            CTMain.KeyState.IsKeyDown(Keys.Escape) && !CTMain.OldKeyState.IsKeyDown(Keys.Escape))
                         {
                             // play a button click
                             CTMain.Audio.PlaySound(AudioManager.sndMenuClick);

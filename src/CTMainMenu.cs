@@ -230,7 +230,7 @@ namespace CuteThingsDyingViolently
             if (SPTrialMenu.Active) { UpdateUnlocks(ref SPTrialMenu, true); SPTrialMenu.Update(gameTime); }
             if (menuSpecialLevels.Active) menuSpecialLevels.Update(gameTime);
             if (menuCustomLevels.Active) menuCustomLevels.Update(gameTime);
-            msgBack.Visible = !MainMenu.Active;
+            msgBack.Visible = !MainMenu.Active && CTMain.GameState == GameState.MainMenu;
 
             if (CTMain.bTransitioning || CTMain.MenuTransitioning || CTHUD.MessageBoxOpen)
                 return;

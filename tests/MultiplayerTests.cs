@@ -52,6 +52,30 @@ namespace Game.Tests
             game.ToMainMenu();
         }
     
+        [Fact]
+        public void HowToPlayClosesWithEscapeAndPagesToItsEndWithE()
+        {
+            OpenMultiplayerMenu();
+            CuteThingsDyingViolently.MessageBox box = CTMain.CTMultiplayerMenu.mboxInMP;
+            game.SelectEntry(() => CTMultiplayerMenu.menuMultiplayer, 0);
+            game.Press(Keys.Enter);
+            Assert.True(CTHUD.CurrentMessageBox == box && box.Visible);
+            game.Press(Keys.Escape);
+            Assert.False(box.Visible);
+            Assert.True(CTMultiplayerMenu.menuMultiplayer.Active);
+
+            game.Press(Keys.Enter);
+            for (int page = 1; page < box.TexInstructionsHeader.Length; page++)
+            {
+                game.Press(Keys.E);
+                Assert.Equal(page, box.TexCurrentImage);
+            }
+            Assert.True(box.Visible);
+            game.Press(Keys.E);
+            Assert.False(box.Visible);
+            game.StepUntil(() => !CTHUD.MessageBoxOpen);
+        }
+
         /// <summary>Starts an official level the way Start! does (CTMultiplayerMenu.cs:672-705).</summary>
         Ruleset StartMatch(string level, bool timer)
         {
