@@ -31,6 +31,10 @@ namespace Game.Tests
             Run(() =>
             {
                 Game = new CTMain();
+                // One step is one fixed update: MonoGame clamps the time it catches up on to
+                // MaxElapsedTime, and an inactive window would first sleep InactiveSleepTime.
+                Game.MaxElapsedTime = Game.TargetElapsedTime;
+                Game.InactiveSleepTime = TimeSpan.Zero;
                 // The game's own switch that stops it polling the real keyboard and mouse.
                 typeof(CTMain).GetField("DisableKBM", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Game, true);
             });
@@ -102,17 +106,29 @@ namespace Game.Tests
             StepUntil(() => CTMain.GameState == GameState.MainMenu && !CTMain.MenuTransitioning);
         }
 
-        /// <summary>Starts the game if needed and backs out with Escape to the main menu.</summary>
+        static bool AtMainMenu() => CTMain.GameState == GameState.MainMenu && CTMainMenu.MainMenu.Active && !CTMain.MenuTransitioning;
+
+        /// <summary>
+        /// Starts the game if needed and backs out to the main menu as a player would, from any
+        /// screen, level or match: Tab pauses a level, E closes okay boxes, Escape the others and screens.
+        /// </summary>
         public void ToMainMenu()
         {
+            Run(() => { CTMain.KeyState = new KeyboardState(); CTMain.MouseState = new MouseState(); });
             StartToMainMenu();
-            CloseMessageBoxes();
-            for (int i = 0; i < 6 && !(CTMain.GameState == GameState.MainMenu && CTMainMenu.MainMenu.Active); i++)
+            for (int i = 0; i < 20 && (!AtMainMenu() || CTHUD.MessageBoxOpen); i++)
             {
-                Press(Keys.Escape);
                 WaitForMenus();
+                var box = CTHUD.CurrentMessageBox;
+                bool inLevel = CTMain.GameState == GameState.Ingame || CTMain.GameState == GameState.Preview;
+                if (CTHUD.MessageBoxOpen)
+                    Press((box.Prompt == MessageBoxPrompt.Okay || box.Prompt == MessageBoxPrompt.OkayAndDelete) && box != CTLevelEditor.mboxLevelEditorInfo ? Keys.E : Keys.Escape);
+                else if (inLevel && !CTIngame.msgEverythingDied.Visible && !CTIngame.msgSpecialComplete.Visible)
+                    Press(Keys.Tab);
+                else
+                    Press(Keys.Escape);
             }
-            StepUntil(() => CTMain.GameState == GameState.MainMenu && CTMainMenu.MainMenu.Active && !CTMain.MenuTransitioning);
+            StepUntil(AtMainMenu);
         }
 
         /// <summary>Moves a menu's selection to an entry with Up and Down.</summary>
