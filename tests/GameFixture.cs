@@ -106,7 +106,7 @@ namespace Game.Tests
             StepUntil(() => CTMain.GameState == GameState.MainMenu && !CTMain.MenuTransitioning);
         }
 
-        static bool AtMainMenu() => CTMain.GameState == GameState.MainMenu && CTMainMenu.MainMenu.Active && !CTMain.MenuTransitioning;
+        public static bool AtMainMenu() => CTMain.GameState == GameState.MainMenu && CTMainMenu.MainMenu.Active && !CTMain.MenuTransitioning;
 
         /// <summary>
         /// Starts the game if needed and backs out to the main menu as a player would, from any

@@ -18,7 +18,7 @@ namespace Game.Tests
         void BackToMainMenu()
         {
             game.Press(Keys.Escape);
-            game.StepUntil(() => CTMain.GameState == GameState.MainMenu && CTMainMenu.MainMenu.Active && !CTMain.MenuTransitioning);
+            game.StepUntil(GameFixture.AtMainMenu);
         }
 
         [Fact]
