@@ -53,11 +53,16 @@ namespace CuteThingsDyingViolently
             {
                 cycles++;
                 // A PlayCount of 0 counts cycles without limit; once cycles passes PlayCount both
-                // reset, and Active is left unchanged.
+                // reset, this animation stops and the revert animation, if any, plays.
                 if (PlayCount > 0 && cycles > PlayCount)
                 {
                     cycles = 0;
                     PlayCount = 0;
+                    Active = false;
+                    if (revertAnim != null)
+                    {
+                        revertAnim.Play();
+                    }
                 }
                 animationFrame.X = 0;
                 frameTimer = 0;
