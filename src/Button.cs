@@ -164,8 +164,8 @@ namespace CuteThingsDyingViolently
         /// <returns></returns>
         public override LevelObject Clone()
         {
-            // ColorIndex is not copied here, unlike ButtonLight's Clone.
-            return new Button(BoundingRectangle, TextureID) { OneTouch = OneTouch }; // Make sure OneTouch still works after cloning
+            // ColorIndex and Color are copied here, as in ButtonLight's Clone.
+            return new Button(BoundingRectangle, TextureID) { OneTouch = OneTouch, ColorIndex = ColorIndex, Color = Color }; // Make sure OneTouch still works after cloning
         }
 
         /// <summary>
