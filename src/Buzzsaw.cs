@@ -32,8 +32,8 @@ namespace CuteThingsDyingViolently
             Rotation = MathHelper.ToRadians((float)rand.Next(0, 360));
             DrawOrder = CTIngame.sortSolidItems;
 
-            // Radius and Origin take Scale as it is at construction; Clone sets Scale only after
-            // the constructor runs, so the clone's Radius uses the value before that.
+            // Radius and Origin take Scale as it is at construction; Clone copies Scale, Radius
+            // and Origin from the source after the constructor runs.
             Radius *= Scale; 
             Origin = new Vector2(64, 64) * Scale;
         }
@@ -63,7 +63,7 @@ namespace CuteThingsDyingViolently
         /// <returns></returns>
         public override LevelObject Clone()
         {
-            return new Buzzsaw(BoundingRectangle, TextureID) { Scale = Scale };
+            return new Buzzsaw(BoundingRectangle, TextureID) { Scale = Scale, Radius = Radius, Origin = Origin };
         }
 
         /// <summary>
