@@ -1633,7 +1633,7 @@ namespace CuteThingsDyingViolently
                 // backwards so that RemoveAt is safe.
                 for (int i = MessageList.Count - 1; i >= 0; i--)
                 {
-                    if (MessageList[i].Visible && MessageList[i].TimerActive)
+                    if (MessageList[i].TimerActive && !MessageList[i].Persistent)
                     {
                         if (MessageList[i].DisplayTime <= 0)
                         {

@@ -1263,6 +1263,9 @@ namespace CuteThingsDyingViolently
                             }
                             else
                             {
+                                // An expired timed message is taken off the HUD's list, so it
+                                // is put back before it shows again.
+                                if (!CTHUD.MessageList.Contains(msgTooMany)) CTHUD.AddMessage(msgTooMany);
                                 msgTooMany.Visible = true;
                                 msgTooMany.TimerActive = true;
                                 msgTooMany.DisplayTime = 3;
