@@ -447,21 +447,12 @@ namespace CuteThingsDyingViolently
             // level in each frame.
             InputManager.UpdateOrder = 10;
 
-            //Adds every game component (Menus, Options, InputManager, and ParticleManager)
-            Components.Add(CTIngame);
-            Components.Add(CTMainMenu);
-            Components.Add(CTMultiplayerMenu);
-            Components.Add(CTLevelEditor);
-            Components.Add(CTOptions);
-            Components.Add(InputManager);
-            Components.Add(ParticleManager);
-
-            // This is set only after all components are added. Update waits for it before reading
-            // the save.
+            // This is set only after all components are created. Update waits for it before adding
+            // them and reading the save.
             finishedBulkLoad = true;
         }
 
-        private bool finishedBulkLoad = false;
+        private volatile bool finishedBulkLoad = false;
         private bool startedBulkLoad = false;
 
         public CTMain()
@@ -840,6 +831,15 @@ namespace CuteThingsDyingViolently
                 // condition above, this is at least one second into loading.
                 if (LoadState == LoadState.InitialLoad && loadingTimer >= .5f && finishedBulkLoad)
                 {
+                    //Adds every game component (Menus, Options, InputManager, and ParticleManager)
+                    Components.Add(CTIngame);
+                    Components.Add(CTMainMenu);
+                    Components.Add(CTMultiplayerMenu);
+                    Components.Add(CTLevelEditor);
+                    Components.Add(CTOptions);
+                    Components.Add(InputManager);
+                    Components.Add(ParticleManager);
+
                     if (CTLevelEditor.LLContainer == null)
                         CTLevelEditor.LLContainer = StorageHandler.LoadLevelList();
                     //Load the save, if they have one
