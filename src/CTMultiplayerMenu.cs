@@ -242,10 +242,9 @@ namespace CuteThingsDyingViolently
                 {
                     selectedLevel = 0; // reset the selected level... AND source!
                     selectedSource = 0;
-                    // menuCustomLevels is given the same object that menuOfficialLevels was given
-                    // in the constructor, and its entry list is replaced here. After a refresh,
-                    // both menus may show the custom list.
-                    menuCustomLevels = CTMainMenu.SPCampaignMenu;
+                    // menuCustomLevels is built as a new menu here, so nothing of the campaign
+                    // list's state, such as its selection, carries over.
+                    menuCustomLevels = new MenuSystem(8);
                     menuCustomLevels.MenuEntryList = new List<MenuEntry>();
                     // Empty names are skipped, so the menu indices follow the non-empty names
                     // only. They may not match positions in MPList.
