@@ -341,7 +341,7 @@ namespace CuteThingsDyingViolently
                 CTMain.SpriteBatch.Draw(CTLevelEditor.texWhite, rectBorder, ColorBorder);
             }
             // The actual box
-            CTMain.SpriteBatch.DrawString(Font, Entries[CurrentSelection], Position + textOffset, ColorText);
+            CTMain.SpriteBatch.DrawString(Font, CurrentString, Position + textOffset, ColorText);
 
             if (IsOpen)
             {
