@@ -133,7 +133,7 @@ namespace CuteThingsDyingViolently
 
                     // Living critters are skipped; only dead critters and other physical objects
                     // are pushed.
-                    if (lvlobj.Type != typeof(Critter) || lvlobj.Type == typeof(Critter) && !crit.Dead) // I don't dislike it, I just don't want it pushing living critters.
+                    if (lvlobj.Type != typeof(Critter) || lvlobj.Type == typeof(Critter) && crit.Dead) // I don't dislike it, I just don't want it pushing living critters.
                     { 
                         if (lvlobj.BoundingRectangle.Intersects(PushZone))
                         {
