@@ -88,11 +88,12 @@ namespace CuteThingsDyingViolently
             }
 
             // Cells fully covered by a solid, breakable or enabled coloured block are disabled.
-            // Cells are never turned back on here, so a grid reused across levels keeps old walls.
+            // Cells are turned back on first, so a grid reused across levels drops old walls.
             for (int yIndex = 0; yIndex < CTMain.SCREENAREA.Height / GridSize; yIndex++)
             {
                 for (int xIndex = 0; xIndex < CTMain.SCREENAREA.Width / GridSize; xIndex++)
                 {
+                    FluidGrid[xIndex, yIndex].Enabled = true;
                     if (CTIngame.LevelCurrent != null)
                     {
                         foreach (LevelObject lvlObj in CTIngame.LevelCurrent.ListAllObjects)
@@ -130,9 +131,9 @@ namespace CuteThingsDyingViolently
                         {
                             for (int xA = -1; xA < 2; xA++)
                             {
-                                // Only diagonal neighbours pass this test, and row or column 0 is
-                                // never used as a neighbour.
-                                if (yA != 0 && xA != 0 && yy + yA > 0 && xx + xA > 0 && yy + yA < Ysize && xx + xA < Xsize)
+                                // Every neighbour inside the grid passes this test; the cell itself
+                                // is skipped.
+                                if (!(yA == 0 && xA == 0) && yy + yA >= 0 && xx + xA >= 0 && yy + yA < Ysize && xx + xA < Xsize)
                                 {
                                     FluidCheck(ref FluidGrid[xx, yy], ref FluidGrid[xx + xA, yy + yA], gameTime);
                                 }
@@ -140,8 +141,8 @@ namespace CuteThingsDyingViolently
                         }
                         if (!FluidGrid[xx, yy].DontModifyVelocity)
                         {
-                            FluidGrid[xx, yy].Velocity.X = velocityInherit.X;
-                            FluidGrid[xx, yy].Velocity.Y = velocityInherit.Y;
+                            if (velocityInheritXcheck > 0) { FluidGrid[xx, yy].Velocity.X = velocityInherit.X / velocityInheritXcheck; }
+                            if (velocityInheritYcheck > 0) { FluidGrid[xx, yy].Velocity.Y = velocityInherit.Y / velocityInheritYcheck; }
                         }
                     }
                 }
@@ -160,17 +161,17 @@ namespace CuteThingsDyingViolently
                     testAmount = System.Math.Abs(cellTest.Velocity.X * gameTime.ElapsedGameTime.Milliseconds * CTMain.GT);
                     if (testAmount > cellCurrent.AmountMax - cellCurrent.Amount)
                     {
-                        // When the flow exceeds the free space, AmountMax is not enforced, so
-                        // Amount can exceed it.
-                        cellCurrent.Amount += MathHelper.Min(cellTest.Amount, testAmount);
-                        cellTest.Amount -= MathHelper.Min(cellTest.Amount, testAmount);
+                        // When the flow exceeds the free space, only the free space is filled.
+                        testAmount = MathHelper.Min(cellCurrent.AmountMax - cellCurrent.Amount, cellTest.Amount);
+                        cellCurrent.Amount += testAmount;
+                        cellTest.Amount -= testAmount;
                     }
                     else
                     {
-                        cellCurrent.Amount += MathHelper.Min(cellCurrent.AmountMax - cellCurrent.Amount, cellTest.Amount);
-                        // Free space is read again after the first line has filled it, so the
-                        // neighbour loses less than was added and the total amount grows.
-                        cellTest.Amount -= MathHelper.Min(cellCurrent.AmountMax - cellCurrent.Amount, cellTest.Amount);
+                        testAmount = MathHelper.Min(cellTest.Amount, testAmount);
+                        cellCurrent.Amount += testAmount;
+                        // The neighbour loses exactly the amount that was added.
+                        cellTest.Amount -= testAmount;
                     }
                     velocityInherit.X += cellTest.Velocity.X;
                     velocityInheritXcheck++;
@@ -180,13 +181,15 @@ namespace CuteThingsDyingViolently
                     testAmount = System.Math.Abs(cellTest.Velocity.Y * gameTime.ElapsedGameTime.Milliseconds * CTMain.GT);
                     if (testAmount > cellCurrent.AmountMax - cellCurrent.Amount)
                     {
-                        cellCurrent.Amount += MathHelper.Min(cellTest.Amount, testAmount);
-                        cellTest.Amount -= MathHelper.Min(cellTest.Amount, testAmount);
+                        testAmount = MathHelper.Min(cellCurrent.AmountMax - cellCurrent.Amount, cellTest.Amount);
+                        cellCurrent.Amount += testAmount;
+                        cellTest.Amount -= testAmount;
                     }
                     else
                     {
-                        cellCurrent.Amount += MathHelper.Min(cellCurrent.AmountMax - cellCurrent.Amount, cellTest.Amount);
-                        cellTest.Amount -= MathHelper.Min(cellCurrent.AmountMax - cellCurrent.Amount, cellTest.Amount);
+                        testAmount = MathHelper.Min(cellTest.Amount, testAmount);
+                        cellCurrent.Amount += testAmount;
+                        cellTest.Amount -= testAmount;
                     }
                     velocityInherit.Y += cellTest.Velocity.Y;
                     velocityInheritYcheck++;
