@@ -338,6 +338,9 @@ namespace CuteThingsDyingViolently
         /// </summary>
         public void UpdateEntryPositions()
         {
+            // Line height is measured before positioning, so a font change affects positions at
+            // once.
+            TextHeight = SpriteFont.MeasureString("Iy").Y;
             for (int i = 0; i < MenuEntryList.Count; i++)
             {
                 MenuEntry entry = MenuEntryList[i];
@@ -345,10 +348,6 @@ namespace CuteThingsDyingViolently
                 entry.Position.Y = OffsetY + (TextHeight + TextSpacing) * i;
                 MenuEntryList[i] = entry;
             }
-
-            // Line height is measured after positioning, so a font change affects positions only
-            // on the next call.
-            TextHeight = SpriteFont.MeasureString("Iy").Y;
         }
 
         /// <summary>
@@ -371,6 +370,7 @@ namespace CuteThingsDyingViolently
         /// </summary>
         public void FitToVerticalArea(float UpperY, float LowerY, bool AdjustMaxDisplayEntries)
         {
+            TextHeight = SpriteFont.MeasureString("Iy").Y;
             if (AdjustMaxDisplayEntries)
             {
                 // Number of whole lines that fit. For example, a 300-pixel area with 48+8 pixel
@@ -747,11 +747,11 @@ namespace CuteThingsDyingViolently
                 {
                     PUpTime += gameTime.ElapsedGameTime.Milliseconds;
                 }
-                if (!padState[i].IsButtonDown(Buttons.RightShoulder))
+                if (!padState[0].IsButtonDown(Buttons.RightShoulder) && !padState[1].IsButtonDown(Buttons.RightShoulder))
                 {
                     PDownTime = 0;
                 }
-                if (!padState[i].IsButtonDown(Buttons.LeftShoulder))
+                if (!padState[0].IsButtonDown(Buttons.LeftShoulder) && !padState[1].IsButtonDown(Buttons.LeftShoulder))
                 {
                     PUpTime = 0;
                 }
