@@ -207,6 +207,8 @@ namespace CuteThingsDyingViolently
                             // scan starts again just after that space.
                             if (Font.MeasureString(SmallerString).X > rectangle.Width)
                             {
+                                // A word too wide for the line is written out on a line of its own.
+                                if (NewSpaceIndex < LastSpaceIndex || Text[NewSpaceIndex] != ' ') { NewSpaceIndex = i; }
                                 for (int j = LastSpaceIndex; j < NewSpaceIndex; j++)
                                 {
                                     NewString += Text[j];
@@ -265,9 +267,9 @@ namespace CuteThingsDyingViolently
             Texture2D buttonTexture = CTHUD.btnA;
             float spaceSize = Font.MeasureString(" ").X;
 
-            // This loop stops before the last four characters, so a tag at the very end of the
-            // text is not found.
-            for (int i = 0; i < Text.Length - 4; i++)
+            // This loop checks every position where a four-character tag can start, including a
+            // tag at the very end of the text.
+            for (int i = 0; i <= Text.Length - 4; i++)
             {
                 buttonName = Text.Substring(i, 4);
 
@@ -308,9 +310,12 @@ namespace CuteThingsDyingViolently
 
                     Text = str.ToString();
 
-                    // Every icon gets the message's own X position and is centred on the height of
-                    // one line of text; nothing moves it sideways to where the tag was.
-                    ButtonList.Add(new ButtonMsgInfo(buttonTexture, new Vector2(Position.X, Position.Y + Font.MeasureString("I").Y / 2 - (buttonTexture.Height / 2f) - 4)));
+                    // Each icon is placed where the tag was: after the text before it on its line,
+                    // and centred on the height of that line of text.
+                    string textBefore = Text.Substring(0, i);
+                    int lineStart = textBefore.LastIndexOf('\n') + 1;
+                    int lineNumber = textBefore.Split('\n').Length - 1;
+                    ButtonList.Add(new ButtonMsgInfo(buttonTexture, new Vector2(Position.X + Font.MeasureString(textBefore.Substring(lineStart)).X, Position.Y + lineNumber * Font.LineSpacing + Font.MeasureString("I").Y / 2 - (buttonTexture.Height / 2f) - 4)));
                 }
             }
         }
