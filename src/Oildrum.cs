@@ -68,7 +68,7 @@ namespace CuteThingsDyingViolently
                 setup = true;
             }
             // The emitter is created lazily because the particle manager may not exist yet; until
-            // then ParticleEmitter stays null and the checks below dereference it.
+            // then ParticleEmitter stays null and the checks below skip it.
             if (this.ParticleEmitter == null)
             {
                 if (CTMain.ParticleManager != null)
@@ -80,11 +80,11 @@ namespace CuteThingsDyingViolently
 
             // Leaks when moving faster than 64. Since && binds tighter than ||, Gravity 0 alone,
             // as in a bubble, also stops emission.
-            if (Velocity.Length() > 64 && this.ParticleEmitter.eEmitting == false)
+            if (this.ParticleEmitter != null && Velocity.Length() > 64 && this.ParticleEmitter.eEmitting == false)
             {
                 this.ParticleEmitter.eEmitting = true;
             }
-            else if (this.ParticleEmitter.eEmitting == true && LastBounceNormal.Y <= -0.9f || Gravity == 0)
+            else if (this.ParticleEmitter != null && (this.ParticleEmitter.eEmitting == true && LastBounceNormal.Y <= -0.9f || Gravity == 0))
             {
                 this.ParticleEmitter.eEmitting = false;
             }
