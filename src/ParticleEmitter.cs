@@ -304,6 +304,7 @@ namespace CuteThingsDyingViolently
 
         public ParticleEmitter(Level lvl)
         {
+            Level = lvl;
         }
 
         /// <summary>
