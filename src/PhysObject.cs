@@ -474,10 +474,11 @@ namespace CuteThingsDyingViolently
                         {
                             Gravity = 0;
                             Position = tempBubble.Position;
-                            // Vector2.Normalize of a zero velocity gives NaN components, so an
-                            // object caught while still gives NaN velocities here.
-                            tempBubble.Velocity = (Vector2.Normalize(Velocity) * 64);
-                            Velocity = (Vector2.Normalize(Velocity) * 64);
+                            // An object caught while still has no direction to normalise, so it
+                            // and the bubble keep zero velocity.
+                            Vector2 bubbleDirection = Velocity != Vector2.Zero ? Vector2.Normalize(Velocity) : Vector2.Zero;
+                            tempBubble.Velocity = (bubbleDirection * 64);
+                            Velocity = (bubbleDirection * 64);
                             tempBubble.Child = this;
                         }
                         else
