@@ -134,16 +134,17 @@ namespace CuteThingsDyingViolently
 
                 foreach (LevelObject checkObj in level.ListAllObjects)
                 {
-                    // Only Ammo objects are tested, so the Critter branches inside compare against
-                    // a type that already failed this check and never run.
-                    if (checkObj.Type == typeof(Ammo))
+                    // Ammo and Critter objects are tested; the Critter branches inside skip dead
+                    // critters and leave a collecting critter in play. An object that no player has
+                    // flicked collects nothing.
+                    if (checkObj.Type == typeof(Ammo) || checkObj.Type == typeof(Critter))
                     {
                         // Both removal flags are checked so one carrier is not collected twice,
                         // and a thrown object already consumed cannot collect another.
                         if (checkObj.BoundingRectangle.Intersects(pU.BoundingRectangle) && checkObj.ScheduleRemoval == false && pU.ScheduleRemoval == false)
                         {
                             crit = null;
-                            testPassed = true;
+                            testPassed = checkObj.PlayerLastFlicked >= 0;
                             if (checkObj.Type == typeof(Critter))
                             {
                                 crit = (Critter)checkObj;
