@@ -294,6 +294,11 @@ namespace CuteThingsDyingViolently
                 XmlSerializer serializer = new XmlSerializer(typeof(PlayerStoredInfo));
                 playerInfo = (PlayerStoredInfo)serializer.Deserialize(stream);
             }
+            catch
+            {
+                CTHUD.CurrentMessageBox = mboxFileCorrupted;
+                playerInfo = new PlayerStoredInfo();
+            }
             finally
             {
                 stream.Close();
@@ -851,7 +856,7 @@ namespace CuteThingsDyingViolently
             if (!saveInProcess)
             {
                 // The level is saved by reference, not copied, and SaveLevel shifts its object
-                // positions in place.
+                // positions in place while writing, then shifts them back.
                 levelToSave = new Level();
                 levelToSave = level;
                 ThreadPool.QueueUserWorkItem(new WaitCallback(StorageHandler.SaveLevel));
@@ -911,9 +916,10 @@ namespace CuteThingsDyingViolently
 
             //floating level adjust
 
+            Vector2 HeightDifference = Vector2.Zero;
             if (CTMain.graphics.GraphicsDevice.Viewport.Height > 720)
             {
-                Vector2 HeightDifference = new Vector2(0, (CTMain.graphics.GraphicsDevice.Viewport.Height - 720) / 2);
+                HeightDifference = new Vector2(0, (CTMain.graphics.GraphicsDevice.Viewport.Height - 720) / 2);
 
                 foreach (LevelObject Obj in levelToSave.ListAllObjects)
                 {
@@ -932,6 +938,11 @@ namespace CuteThingsDyingViolently
             finally
             {
                 stream.Close();
+
+                foreach (LevelObject Obj in levelToSave.ListAllObjects)
+                {
+                    Obj.Position = Obj.Position + HeightDifference;
+                }
 
                 levelToSave = null;
                 isSaving = false;
