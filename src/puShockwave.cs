@@ -84,7 +84,7 @@ namespace CuteThingsDyingViolently
                     if (co.Type == typeof(Critter))
                     {
                         Critter critter = (Critter)co;
-                        if (critter.Dead) return;
+                        if (critter.Dead) continue;
                         if (critter.isGrounded)
                         {
                             critter.Velocity.Y = -32f;
