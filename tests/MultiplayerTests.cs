@@ -1,4 +1,6 @@
+using System.Linq;
 using CuteThingsDyingViolently;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -74,6 +76,64 @@ namespace Game.Tests
             game.Press(Keys.E);
             Assert.False(box.Visible);
             game.StepUntil(() => !CTHUD.MessageBoxOpen);
+        }
+
+        [Fact]
+        public void CustomLevelListRebuiltAfterTheCampaignListMovedStartsAtItsTop()
+        {
+            Guide.IsTrialMode = false;
+            try
+            {
+                game.ToMainMenu();
+                game.SelectMainMenuEntry(0);
+                game.WaitForMenus();
+                game.Press(Keys.Up);
+                Assert.NotEqual(0, CTMainMenu.SPCampaignMenu.CurrentSelection);
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+            }
+            game.Run(() => CTMultiplayerMenu.customLevelsUpdated = true);
+            OpenMultiplayerMenu();
+            game.SelectEntry(() => CTMultiplayerMenu.menuMultiplayer, 4);
+            game.Press(Keys.Enter);
+            game.WaitForMenus();
+            game.Press(Keys.PageDown);
+            game.WaitForMenus();
+            Assert.Equal(0, CTMultiplayerMenu.menuCustomLevels.CurrentSelection);
+            game.Press(Keys.Enter);
+            Assert.True(CTMultiplayerMenu.menuCustomLevels.Active);
+            game.ToMainMenu();
+        }
+
+        [Fact]
+        public void FlickedCritterCollectsAPowerupAndOneNobodyFlickedDoesNot()
+        {
+            StartMatch("Hating Your Friends 101", false);
+            Critter critter = null;
+            PowerupChild carrier = null;
+            game.Run(() =>
+            {
+                CTIngame.PowerupSlot1[1] = CTIngame.PowerupSlot2[1] = PowerupType.None;
+                // Versus levels hold no critters; one is added the way the special levels add theirs.
+                critter = new Critter(new Microsoft.Xna.Framework.Rectangle(0, 0, 50, 60), 30);
+                critter.Position = new Microsoft.Xna.Framework.Vector2(CTMain.TITLESAFEAREA.Center.X, CTMain.TITLESAFEAREA.Center.Y);
+                CTIngame.LevelCurrent.ListAllObjects.Add(critter);
+                Powerup launcher = CTIngame.LevelCurrent.ListAllObjects.OfType<Powerup>().First();
+                launcher.Trigger();
+                carrier = launcher.ActivePowerups.Last();
+                carrier.Position = critter.Position;
+            });
+            game.Frames(1);
+            Assert.False(carrier.ScheduleRemoval);
+
+            game.Run(() => { critter.PlayerLastFlicked = 1; carrier.Position = critter.Position; });
+            game.Frames(1);
+            Assert.True(carrier.ScheduleRemoval);
+            Assert.Equal(carrier.PowerupType, CTIngame.PowerupSlot1[1]);
+            Assert.False(critter.ScheduleRemoval);
+            game.ToMainMenu();
         }
 
         /// <summary>Starts an official level the way Start! does (CTMultiplayerMenu.cs:672-705).</summary>

@@ -20,5 +20,27 @@ namespace Game.Tests
             Assert.Equal(60, CTMain.PlayerBestResults.Count);
             game.StepUntil(() => game.PlayerInfoOnDisk() != null);
         }
+
+        [Fact]
+        public void DamagedSaveIsReportedAndReadAsANewOne()
+        {
+            game.ToMainMenu();
+            string path = Path.Combine(game.SaveFolder, "CTDV", "playerinfo.sav");
+            game.StepUntil(() => game.PlayerInfoOnDisk() != null);
+            byte[] save = File.ReadAllBytes(path);
+            File.WriteAllText(path, "<PlayerStoredInfo><PlayerBestResults>");
+            try
+            {
+                PlayerStoredInfo info = null;
+                game.Run(() => info = StorageHandler.LoadPlayerInfo());
+                Assert.Empty(info.PlayerBestResults);
+                Assert.Contains("corrupted", CTHUD.CurrentMessageBox.Message.Text);
+            }
+            finally
+            {
+                File.WriteAllBytes(path, save);
+            }
+            game.CloseMessageBoxes();
+        }
     }
 }
