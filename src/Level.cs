@@ -223,8 +223,7 @@ namespace CuteThingsDyingViolently
         /// </summary>
         public void RotateBoundingBox()
         {
-            Rectangle test = new Rectangle();
-            test = BoundingRectangle;
+            Rectangle test = BoundingRectangle;
 
             Rectangle temp = new Rectangle();
             temp.Width = test.Height;
@@ -404,13 +403,9 @@ namespace CuteThingsDyingViolently
 
             using (var stream = new System.IO.MemoryStream())
             {
-                var level = new Level();
-
                 xmlSerializer.Serialize(stream, this);
                 stream.Seek(0, System.IO.SeekOrigin.Begin);
-                level = (Level)xmlSerializer.Deserialize(stream);
-
-                return level;
+                return (Level)xmlSerializer.Deserialize(stream);
             }
         }
     }

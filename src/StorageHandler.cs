@@ -857,7 +857,6 @@ namespace CuteThingsDyingViolently
             {
                 // The level is saved by reference, not copied, and SaveLevel shifts its object
                 // positions in place while writing, then shifts them back.
-                levelToSave = new Level();
                 levelToSave = level;
                 ThreadPool.QueueUserWorkItem(new WaitCallback(StorageHandler.SaveLevel));
                 saveInProcess = true;
