@@ -58,7 +58,7 @@ namespace CuteThingsDyingViolently
         /// <summary>
         /// Half icon dimensions
         /// </summary>
-        private Vector2 vec16 = new Vector2(48, 48);
+        private Vector2 vec48 = new Vector2(48, 48);
 
         /// <summary>
         /// The current highlighted icon
@@ -406,7 +406,7 @@ namespace CuteThingsDyingViolently
                 // The lock sits toward the icon's lower right: the offset of 48 is scaled together
                 // with the icon.
                 for (int i = 0; i < 24; i++) if (!CTMain.PlayerInfo.SpecialUnlocked[Saves[i]] && IsAchievementInDemo(Reorder[i]))
-                        CTMain.SpriteBatch.Draw(CTHUD.texAchievementLock, position[i] + vec16 * scale[i], null, CTHUD.cWhite, 0, CTIngame.vec32, scale[i], SpriteEffects.None, 0.2f);
+                        CTMain.SpriteBatch.Draw(CTHUD.texAchievementLock, position[i] + vec48 * scale[i], null, CTHUD.cWhite, 0, CTIngame.vec32, scale[i], SpriteEffects.None, 0.2f);
                 CTMain.SpriteBatch.End();
             }
         }
