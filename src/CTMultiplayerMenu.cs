@@ -82,9 +82,8 @@ namespace CuteThingsDyingViolently
                 (int)menuMultiplayer.ColorDim.B, 96);
             menuMultiplayer.FitToVerticalArea(CTMain.TITLESAFEAREA.Y + 224, CTMain.TITLESAFEAREA.Bottom, false);
             menuMultiplayer.UpdateEntryPositions();
-            // This menu takes the object from CTMainMenu.SPCampaignMenu, and its entry list is
-            // replaced at once. Any later reassignment of the same object also changes this menu's
-            // entries.
+            // MenuSystem is a struct, so this menu starts as a copy of CTMainMenu.SPCampaignMenu;
+            // its entry list is replaced at once, and the campaign list keeps its own.
             menuOfficialLevels = CTMainMenu.SPCampaignMenu;
             menuOfficialLevels.MenuEntryList = new List<MenuEntry>();
             menuOfficialLevels.MenuEntryList.Add(new MenuEntry("Hating Your Friends 101"));
