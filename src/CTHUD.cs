@@ -488,9 +488,13 @@ namespace CuteThingsDyingViolently
             base.LoadContent();
         }
 
+        /// <summary>
+        /// A message already on the list is not added again, so a timed message that was taken
+        /// off when it expired can be put back each time it shows.
+        /// </summary>
         public static void AddMessage(Message msg)
         {
-            MessageList.Add(msg);
+            if (!MessageList.Contains(msg)) MessageList.Add(msg);
         }
 
         public override void Update(GameTime gameTime)

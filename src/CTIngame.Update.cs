@@ -711,21 +711,21 @@ namespace CuteThingsDyingViolently
                     // matches.
                     if (Sensitivity[currPlayer] == 1.0f)
                     {
-                        if (!CTHUD.MessageList.Contains(msgSensitivity0)) CTHUD.AddMessage(msgSensitivity0);
+                        CTHUD.AddMessage(msgSensitivity0);
                         msgSensitivity0.Visible = true;
                         msgSensitivity0.DisplayTime = 2.0f;
                         msgSensitivity0.TimerActive = true;
                     }
                     else if ((decimal)Sensitivity[currPlayer] == 0.9m)
                     {
-                        if (!CTHUD.MessageList.Contains(msgSensitivity1)) CTHUD.AddMessage(msgSensitivity1);
+                        CTHUD.AddMessage(msgSensitivity1);
                         msgSensitivity1.Visible = true;
                         msgSensitivity1.DisplayTime = 2.0f;
                         msgSensitivity1.TimerActive = true;
                     }
                     else if (Sensitivity[currPlayer] == 0.8f)
                     {
-                        if (!CTHUD.MessageList.Contains(msgSensitivity2)) CTHUD.AddMessage(msgSensitivity2);
+                        CTHUD.AddMessage(msgSensitivity2);
                         msgSensitivity2.Visible = true;
                         msgSensitivity2.DisplayTime = 2.0f;
                         msgSensitivity2.TimerActive = true;

@@ -1265,7 +1265,7 @@ namespace CuteThingsDyingViolently
                             {
                                 // An expired timed message is taken off the HUD's list, so it
                                 // is put back before it shows again.
-                                if (!CTHUD.MessageList.Contains(msgTooMany)) CTHUD.AddMessage(msgTooMany);
+                                CTHUD.AddMessage(msgTooMany);
                                 msgTooMany.Visible = true;
                                 msgTooMany.TimerActive = true;
                                 msgTooMany.DisplayTime = 3;
