@@ -774,7 +774,6 @@ namespace CuteThingsDyingViolently
                         {
                             Elevator e = (Elevator)LevelCurrent.ListAllObjects[c];
                             e.LevelEnding = true;
-                            LevelCurrent.ListAllObjects[c].ScheduleRemoval = true;
                             LevelCurrent.Ruleset.sp_IconFadeTimer = 10.0f;
                             return;
                         }
